@@ -1,0 +1,3 @@
+namespace TalriTec.Services.CareerEvents;
+
+public record CareerEventPayload(int Hints, int Branches, int BestStatTotal);

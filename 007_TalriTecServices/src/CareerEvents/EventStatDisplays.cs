@@ -1,0 +1,60 @@
+using TalriTec.Common.Models;
+
+namespace TalriTec.Services.CareerEvents;
+
+/// <summary>
+/// Collapses the game's "All Stats" encoding — five identical <c>StatBonus</c>
+/// effects covering every stat at the same value — into one display row.
+/// </summary>
+public static class EventStatDisplays
+{
+    private static readonly EventEffectKind[] AllStatKinds =
+        [EventEffectKind.StatSpeed, EventEffectKind.StatStamina, EventEffectKind.StatPower,
+         EventEffectKind.StatGuts, EventEffectKind.StatWisdom];
+
+    public static List<EventStatDisplay> GroupFrom(IReadOnlyList<UmaEventEffect> effects)
+    {
+        var groups = new List<EventStatDisplay>();
+        var index = 0;
+        while (index < effects.Count)
+        {
+            if (IsStatGroup(effects, index))
+            {
+                // Kind is fixed to StatSpeed because the group starts with it and every member has
+                // the same value.
+                groups.Add(new EventStatDisplay(true, EventEffectKind.StatSpeed,
+                    effects[index].Value, effects[index].ValueText));
+                // Skips all five consumed effects. Anything after the group is scanned again from
+                // there.
+                index += AllStatKinds.Length;
+            }
+            else
+            {
+                groups.Add(new EventStatDisplay(false, effects[index].Kind,
+                    effects[index].Value, effects[index].ValueText));
+                index++;
+            }
+        }
+
+        return groups;
+    }
+
+    private static bool IsStatGroup(IReadOnlyList<UmaEventEffect> effects, int index)
+    {
+        // Fewer than five effects left cannot form a group, which also keeps the indexer in range.
+        if (index + AllStatKinds.Length > effects.Count)
+            return false;
+
+        var value = effects[index].Value;
+        for (var offset = 0; offset < AllStatKinds.Length; offset++)
+        {
+            // Order matters: the five kinds must appear exactly as in AllStatKinds. A reordered or
+            // partial run stays as separate rows.
+            if (effects[index + offset].Kind != AllStatKinds[offset]
+                || effects[index + offset].Value != value)
+                return false;
+        }
+
+        return true;
+    }
+}

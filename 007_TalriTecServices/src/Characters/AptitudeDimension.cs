@@ -1,0 +1,8 @@
+using TalriTec.Common.Models;
+
+namespace TalriTec.Services.Characters;
+
+public sealed record AptitudeDimension(
+    string Key,
+    string Label,
+    System.Func<UmaAptitudes, string> Get);

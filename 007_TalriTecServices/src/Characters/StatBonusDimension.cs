@@ -1,0 +1,9 @@
+using TalriTec.Common.Models;
+
+namespace TalriTec.Services.Characters;
+
+public sealed record StatBonusDimension(
+    string Key,
+    string Label,
+    System.Func<UmaStatBonuses, int> Get,
+    string Icon);

@@ -1,0 +1,3 @@
+namespace TalriTec.Services.Cm;
+
+public record CmStop(string Name, DateTimeOffset At, bool IsMinor = false);

@@ -1,0 +1,3 @@
+namespace TalriTec.Services.Deck;
+
+public record DeckSlotDropRequest(int SlotIndex, DeckDragMode Mode);

@@ -1,0 +1,3 @@
+namespace TalriTec.Services.Deck;
+
+public record DeckSlotOptionRemoval(int SlotIndex, int SupportId);

@@ -1,0 +1,3 @@
+namespace TalriTec.Services.Deck;
+
+public record DeckSlotOverlay(int TypeId, string Name, int Value);

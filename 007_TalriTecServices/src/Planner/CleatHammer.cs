@@ -1,0 +1,11 @@
+namespace TalriTec.Services.Planner;
+
+public enum CleatHammer
+{
+    /// <summary>
+    /// None is the default value, meaning no hammer.
+    /// </summary>
+    None,
+    Silver,
+    Gold,
+}

@@ -1,0 +1,8 @@
+using TalriTec.Data;
+
+namespace TalriTec.Services.Training;
+
+public record TrainingFacilitySection(
+    TrainingType Facility,
+    string Title,
+    IReadOnlyList<CompareStatRow> Rows);

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Compression;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using TalriTec.Common.Compression;
+
+namespace TalriTec.Services.Veterans;
+
+public record CareerManifest(
+    int ContractVersion,
+    IReadOnlyList<CareerManifestShot> Shots)
+{
+    public const string FileName = "readings.json";
+}
+
+public record BundleCareer(
+    Abstractions.Veteran Record,
+    DateTimeOffset CapturedAt,
+    int Doubtful,
+    int Unread,
+    string? Shots = null)
+{
+    public bool IsSettled => Doubtful == 0 && Unread == 0;
+}
+
+public record VeteranBundle(
+    int Version,
+    int ContractVersion,
+    DatasetStamp? Dataset,
+    DateTimeOffset CreatedAt,
+    IReadOnlyList<BundleCareer> Careers,
+    IReadOnlyList<Abstractions.Veteran> Lineage)
+{
+    public const int CurrentVersion = 2;
+    public const string FileName = "bundle.json";
+
+    public static IReadOnlyList<Abstractions.Veteran> LineageOf(
+        IEnumerable<Abstractions.Veteran> careers,
+        Func<string, Abstractions.Veteran?> find)
+    {
+        var shipped = careers.Select(career => career.Id).ToHashSet(StringComparer.Ordinal);
+        return [.. careers
+            .SelectMany(career => career.ParentIds)
+            .Where(id => id.Length > 0 && !shipped.Contains(id))
+            .Distinct(StringComparer.Ordinal)
+            .Select(find)
+            .Where(parent => parent is not null)
+            .Select(parent => parent!)];
+    }
+}
