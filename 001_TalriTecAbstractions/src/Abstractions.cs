@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Threading.Tasks;
-using TalriTec.Common.Enums;
-using TalriTec.Common.Resources;
 
 namespace TalriTec.Abstractions
 {
@@ -46,6 +44,8 @@ namespace TalriTec.Abstractions
     public enum VeteranOrigin
     {
         Career,
-        Lineage
+        Lineage,
+        Raid,
+        Manual
     }
 }

@@ -46,3 +46,35 @@ public record CmDeckInherit(
     [property: JsonPropertyName("stat")] string Stat,
     [property: JsonPropertyName("count")] int Count
 );
+
+public record CmDeckCard(
+    [property: JsonPropertyName("support_id")] int SupportId,
+    [property: JsonPropertyName("limit_break")] int LimitBreak
+);
+
+public record CmNotableSkills(
+    [property: JsonPropertyName("good")] CmStyleSkills? Good,
+    [property: JsonPropertyName("bad")] CmStyleSkills? Bad,
+    [property: JsonPropertyName("notes")] Dictionary<int, string>? Notes = null
+);
+
+public record CmStyleSkills(
+    [property: JsonPropertyName("front")] List<int> Front,
+    [property: JsonPropertyName("pace")] List<int> Pace,
+    [property: JsonPropertyName("late")] List<int> Late,
+    [property: JsonPropertyName("end")] List<int> End,
+    [property: JsonPropertyName("general")] List<int> General
+);
+
+public record CmParentInfo(
+    [property: JsonPropertyName("rows")] List<CmParentRow> Rows
+);
+
+public record CmParentRow(
+    [property: JsonPropertyName("label")] string Label,
+    [property: JsonPropertyName("front")] string Front,
+    [property: JsonPropertyName("pace")] string Pace,
+    [property: JsonPropertyName("late")] string Late,
+    [property: JsonPropertyName("end")] string End,
+    [property: JsonPropertyName("general")] string General
+);

@@ -124,3 +124,60 @@ public enum CareerEventSection
     Special,
     Scenario,
 }
+
+// -- Events ----------------------------------------------------------------------------------
+
+public class UmaCareerEvent
+{
+    public long StoryId { get; set; }
+    public string Name { get; set; } = "";
+    public int? CharId { get; set; }
+    public int? CardId { get; set; }
+    public int? SupportId { get; set; }
+    public int? ScenarioId { get; set; }
+    public CareerEventSection Section { get; set; }
+    public int Order { get; set; }
+    public List<UmaEventCondition> Conditions { get; set; } = new();
+    public List<UmaEventChoice> Choices { get; set; } = new();
+}
+
+public class UmaEventChoice
+{
+    public int Ordinal { get; set; }
+    public string Text { get; set; } = "";
+    public List<UmaEventOutcome> Outcomes { get; set; } = new();
+}
+
+public class UmaEventOutcome
+{
+    /// <summary>
+    /// "di" and "di_s" mark a random branch.
+    /// </summary>
+    public string Label { get; set; } = "";
+    public List<UmaEventEffect> Effects { get; set; } = new();
+}
+
+public class UmaEventEffect
+{
+    public EventEffectKind Kind { get; set; }
+    public int Value { get; set; }
+    public string? ValueText { get; set; }
+    public bool IsRandom { get; set; }
+    public string? StatusName { get; set; }
+    public int? SkillId { get; set; }
+}
+
+public class UmaEventCondition
+{
+    public EventConditionKind Kind { get; set; }
+    public List<int> RaceIds { get; set; } = new();
+    public int? Count { get; set; }
+    public int? CountMax { get; set; }
+    public int? RunningStyle { get; set; }
+    public int? TrackId { get; set; }
+    public int? Year { get; set; }
+    public int? Month { get; set; }
+    public int? Half { get; set; }
+    public string? Text { get; set; }
+    public List<int> CharaIds { get; set; } = new();
+}

@@ -11,7 +11,7 @@ public enum SupportCardType
     Power = 2,
     Guts = 3,
     Wit = 4,
-    Pal = 5,
+    Friend = 5,
     Group = 6,
 }
 
