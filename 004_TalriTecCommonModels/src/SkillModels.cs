@@ -99,3 +99,10 @@ public class UmaSkillVariant
 }
 
 public record SkillDiff(SkillDiffStatus Status, UmaSkill? Before);
+
+/// <summary>Skill category numbers that the code tells apart.</summary>
+public static class SkillCategory
+{
+    /// <summary>The category of a character's own (unique) skill set.</summary>
+    public const int Set = 5;
+}

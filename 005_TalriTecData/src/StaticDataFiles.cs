@@ -1,6 +1,6 @@
 using System.Text.Json;
 
-namespace TalriTec.Data;
+namespace TalriTec.Data.Support;
 
 public sealed class StaticDataFiles
 {

@@ -23,6 +23,27 @@ public sealed partial class DbCollectionRepository<TKey, TEntity>(
 
     public IReadOnlyList<TEntity> GetAll() { EnsureLoaded(); return all!; }
     public TEntity? GetById(TKey id) { EnsureLoaded(); return byKey!.GetValueOrDefault(id); }
+
+    /// <summary>
+    /// Reads the table once, through a short-lived context, keeping only the rows of
+    /// <c>eventSource</c> when one is given.
+    /// </summary>
+    private void EnsureLoaded()
+    {
+        if (all is not null) return;
+        lock (gate)
+        {
+            if (all is not null) return;
+            using var context = contextFactory.CreateDbContext();
+            IQueryable<TEntity> query = context.Set<TEntity>().AsNoTracking();
+            if (eventSource is { } source)
+                query = query.Where(row => EF.Property<EventSource>(row, "EventSource") == source);
+            var rows = query.ToList();
+            logger.LogDebug("Loaded {Count} {Entity} rows", rows.Count, typeof(TEntity).Name);
+            byKey = rows.ToDictionary(keySelector);
+            all = rows;
+        }
+    }
 }
 
 /// <summary>

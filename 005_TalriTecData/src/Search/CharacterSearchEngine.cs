@@ -32,4 +32,7 @@ public static class CharacterSearchEngine
         // passed separately.
         return SearchScoring.RankName(string.Join(' ', words), words, [card.Name, card.Title, .. variantTags], aliases);
     }
+
+    /// <summary>Whether <see cref="Rank"/> finds the card at all.</summary>
+    public static bool Matches(UmaCharacterCardSummary card, string text) => Rank(card, text) is not null;
 }

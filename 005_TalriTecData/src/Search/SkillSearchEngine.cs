@@ -27,4 +27,7 @@ public static class SkillSearchEngine
                 aliases.Add(alias);
         return SearchScoring.RankName(string.Join(' ', tokens), tokens, fields, aliases);
     }
+
+    /// Whether <see cref="Rank"/> finds the skill at all.
+    public static bool Matches(UmaSkillSummary skill, string text) => Rank(skill, text) is not null;
 }

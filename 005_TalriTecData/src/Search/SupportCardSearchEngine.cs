@@ -98,4 +98,7 @@ public static partial class SupportCardSearchEngine
         var query = Parse(text);
         return cards.Where(card => Matches(card, query)).ToList();
     }
+
+    /// Whether the card passes the query: <see cref="Rank(UmaSupportCardSummary, Query)"/> is not null.
+    public static bool Matches(UmaSupportCardSummary card, Query query) => Rank(card, query) is not null;
 }
