@@ -287,7 +287,7 @@ public static class ModalLayout
 
 public sealed class OnnxOptions
 {
-    public string ModelPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Models", "ch_PP-OCRv4_rec_infer.onnx");
+    public string ModelPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Models", "latin_PP-OCRv5_rec_mobile_infer.onnx");
     public int Threads { get; set; } = 1;
     /// <summary>
     /// Left at zero unless it is configured.

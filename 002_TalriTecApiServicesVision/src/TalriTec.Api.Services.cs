@@ -6,9 +6,7 @@ using Microsoft.Extensions.Options;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
-using TalriTec.Api.Contracts;
 using TalriTec.Common.Models;
-using TalriTec.Api.Data;
 
 namespace TalriTec.Api.Services.Vision
 {

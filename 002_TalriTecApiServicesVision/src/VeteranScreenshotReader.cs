@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
+using TalriTec.Abstractions;
 using TalriTec.Common.Models;
 
 namespace TalriTec.Api.Services.Vision;
@@ -9,10 +10,25 @@ namespace TalriTec.Api.Services.Vision;
 /// Reads a veteran screenshot's details modal: identity, rating, stats, aptitude grades,
 /// and whatever the open tab shows (skills, support deck with career record, or sparks).
 /// </summary>
-public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer)
+public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) : IScreenshotReader
 {
     private const double DigitMargin = 2d;
     private const float PillThreshold = 0.23529412f;
+
+    public bool IsConfigured => recognizer is not null;
+
+    /// <summary>Decodes and reads each upload in turn, in the order given.</summary>
+    public async Task<IReadOnlyList<ScreenshotReading>> ReadAsync(IReadOnlyList<ScreenshotUpload> uploads,
+        CancellationToken token)
+    {
+        var readings = new List<ScreenshotReading>(uploads.Count);
+        foreach (var upload in uploads)
+        {
+            using var image = Image.Load<Rgba32>(upload.Content);
+            readings.Add(await ReadAsync(image, token));
+        }
+        return readings;
+    }
 
     public async Task<ScreenshotReading> ReadAsync(Image<Rgba32> image, CancellationToken token)
     {

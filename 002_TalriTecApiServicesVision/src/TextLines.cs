@@ -1,0 +1,89 @@
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
+
+namespace TalriTec.Api.Services.Vision;
+
+/// <summary>
+/// Finds the lines of text in a region, top to bottom, so the recogniser reads one line at a time.
+/// </summary>
+public static class TextLines
+{
+    private const float DefaultThreshold = 0.3f;
+    private const int MinLineHeight = 3;
+    private const int MaxGap = 3;
+
+    public static List<Rectangle> Find(Image<Rgba32> region, TextRequest request)
+    {
+        var threshold = request.Threshold ?? DefaultThreshold;
+        var luma = new float[region.Width, region.Height];
+        var all = new List<float>(region.Width * region.Height);
+        for (var y = 0; y < region.Height; y++)
+        {
+            for (var x = 0; x < region.Width; x++)
+            {
+                var pixel = region[x, y];
+                luma[x, y] = (0.299f * pixel.R + 0.587f * pixel.G + 0.114f * pixel.B) / 255f;
+                all.Add(luma[x, y]);
+            }
+        }
+        // The ground is the region's median brightness; a banner's text may stand off it either way.
+        all.Sort();
+        var ground = all[all.Count / 2];
+        bool Ink(int x, int y) => request.Style == TextStyle.Banner
+            ? Math.Abs(luma[x, y] - ground) > threshold
+            : ground - luma[x, y] > threshold;
+
+        var lines = new List<Rectangle>();
+        int? top = null;
+        var bottom = 0;
+        for (var y = 0; y <= region.Height; y++)
+        {
+            var count = 0;
+            for (var x = 0; y < region.Height && x < region.Width; x++)
+            {
+                if (Ink(x, y)) count++;
+            }
+            // A row inked almost edge to edge is a rule or a pill's border, not text.
+            if (count > 0 && count < region.Width * 0.9)
+            {
+                top ??= y;
+                bottom = y + 1;
+                continue;
+            }
+            // A gap of up to two rows (an i's dot) stays inside the line.
+            if (top is not int start || (y - bottom < MaxGap && y < region.Height)) continue;
+            if (bottom - start >= MinLineHeight)
+            {
+                lines.Add(Line(region, start, bottom, request, Ink));
+            }
+            top = null;
+        }
+        return lines;
+    }
+
+    // The line's box: its ink columns when trimmed, else the region's width, with a margin that is
+    // wider for small (upscaled) text so the model sees some ground around the glyphs.
+    private static Rectangle Line(Image<Rgba32> region, int top, int bottom, TextRequest request,
+        Func<int, int, bool> ink)
+    {
+        int left = 0, right = region.Width;
+        if (request.Trim)
+        {
+            left = region.Width;
+            right = 0;
+            for (var x = 0; x < region.Width; x++)
+            {
+                for (var y = top; y < bottom; y++)
+                {
+                    if (!ink(x, y)) continue;
+                    left = Math.Min(left, x);
+                    right = Math.Max(right, x + 1);
+                    break;
+                }
+            }
+        }
+        var margin = request.Upscale ? (bottom - top) / 2 : 2;
+        var box = Rectangle.FromLTRB(left - margin, top - margin, right + margin, bottom + margin);
+        return Rectangle.Intersect(box, new Rectangle(0, 0, region.Width, region.Height));
+    }
+}
