@@ -33,6 +33,8 @@ public static class TextLines
             ? Math.Abs(luma[x, y] - ground) > threshold
             : ground - luma[x, y] > threshold;
 
+        // A row inked almost edge to edge is a rule or a pill's border, not text.
+        var rule = new bool[region.Height];
         var lines = new List<Rectangle>();
         int? top = null;
         var bottom = 0;
@@ -43,8 +45,9 @@ public static class TextLines
             {
                 if (Ink(x, y)) count++;
             }
-            // A row inked almost edge to edge is a rule or a pill's border, not text.
-            if (count > 0 && count < region.Width * 0.9)
+            var isRule = count >= region.Width * 0.9;
+            if (y < region.Height) rule[y] = isRule;
+            if (count > 0 && !isRule)
             {
                 top ??= y;
                 bottom = y + 1;
@@ -54,36 +57,42 @@ public static class TextLines
             if (top is not int start || (y - bottom < MaxGap && y < region.Height)) continue;
             if (bottom - start >= MinLineHeight)
             {
-                lines.Add(Line(region, start, bottom, request, Ink));
+                lines.Add(Line(region, start, bottom, request, Ink, rule));
             }
             top = null;
         }
         return lines;
     }
 
-    // The line's box: its ink columns when trimmed, else the region's width, with a margin that is
-    // wider for small (upscaled) text so the model sees some ground around the glyphs.
+    // The line's box hugs its ink, with a margin that is wider for small (upscaled) text so the
+    // model sees some ground around the glyphs; the margin stops short of a rule, which the model
+    // would read as a dash. Trimmed, only the widest cluster of ink is kept, so a stray mark set
+    // off by more than the line's height is left out.
     private static Rectangle Line(Image<Rgba32> region, int top, int bottom, TextRequest request,
-        Func<int, int, bool> ink)
+        Func<int, int, bool> ink, bool[] rule)
     {
-        int left = 0, right = region.Width;
-        if (request.Trim)
+        var clusters = new List<(int Left, int Right)>();
+        for (var x = 0; x < region.Width; x++)
         {
-            left = region.Width;
-            right = 0;
-            for (var x = 0; x < region.Width; x++)
+            var inked = false;
+            for (var y = top; y < bottom && !inked; y++) inked = ink(x, y);
+            if (!inked) continue;
+            if (clusters.Count > 0 && x - clusters[^1].Right <= bottom - top)
             {
-                for (var y = top; y < bottom; y++)
-                {
-                    if (!ink(x, y)) continue;
-                    left = Math.Min(left, x);
-                    right = Math.Max(right, x + 1);
-                    break;
-                }
+                clusters[^1] = (clusters[^1].Left, x + 1);
+            }
+            else
+            {
+                clusters.Add((x, x + 1));
             }
         }
+        var (left, right) = request.Trim
+            ? clusters.MaxBy(cluster => cluster.Right - cluster.Left)
+            : (clusters[0].Left, clusters[^1].Right);
         var margin = request.Upscale ? (bottom - top) / 2 : 2;
-        var box = Rectangle.FromLTRB(left - margin, top - margin, right + margin, bottom + margin);
+        for (var step = 0; step < margin && top > 0 && !rule[top - 1]; step++) top--;
+        for (var step = 0; step < margin && bottom < region.Height && !rule[bottom]; step++) bottom++;
+        var box = Rectangle.FromLTRB(left - margin, top, right + margin, bottom);
         return Rectangle.Intersect(box, new Rectangle(0, 0, region.Width, region.Height));
     }
 }

@@ -12,6 +12,6 @@ public sealed record TextRequest(bool Upscale, string Whitelist = "")
     /// <summary>How far (0..1 of brightness) ink must stand off the ground; null uses the default.</summary>
     public float? Threshold { get; init; }
 
-    /// <summary>Cut each line to its ink instead of the region's full width.</summary>
+    /// <summary>Keep only the widest cluster of each line's ink, leaving out stray marks beside it.</summary>
     public bool Trim { get; init; }
 }
