@@ -53,7 +53,7 @@ public static class TextLines
                 bottom = y + 1;
                 continue;
             }
-            // A gap of up to two rows (an i's dot) stays inside the line.
+            // A gap of up to three rows (above an i's dot) stays inside the line.
             if (top is not int start || (y - bottom < MaxGap && y < region.Height)) continue;
             if (bottom - start >= MinLineHeight)
             {
