@@ -1,7 +1,7 @@
 namespace TalriTec.Abstractions;
 
-/// <summary>A roster list entry (no member ids).</summary>
-public sealed record RosterSummary(string Id, string Name, int Count);
+/// <summary>A roster list entry (no member ids); ChangedAt is when it last changed, IsLegacy marks the old single roster.</summary>
+public sealed record RosterSummary(string Id, string Name, int Count, DateTimeOffset? ChangedAt = null, bool IsLegacy = false);
 
 /// <summary>
 /// Roster store with persistence and change notification.

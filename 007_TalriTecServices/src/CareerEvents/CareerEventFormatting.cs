@@ -17,11 +17,11 @@ public static class CareerEventFormatting
     /// </summary>
     public static string SectionTitle(CareerEventSection section) => section switch
     {
-        CareerEventSection.EventChain => "Event chain",
+        CareerEventSection.Chain => "Event chain",
         CareerEventSection.CareerStory => "Career story",
-        CareerEventSection.SecretTriggers => "Secret events",
-        CareerEventSection.RandomEvents => "Random events",
-        CareerEventSection.DefaultEvents => "Random events",
+        CareerEventSection.Secret => "Secret events",
+        CareerEventSection.Random => "Random events",
+        CareerEventSection.Shared => "Random events",
         CareerEventSection.Special => "Special events",
         CareerEventSection.Scenario => "Scenario events",
         _ => ""
@@ -33,7 +33,7 @@ public static class CareerEventFormatting
     /// </summary>
     public static bool IsOrdered(CareerEventSection section)
     {
-        return section is CareerEventSection.EventChain or CareerEventSection.CareerStory;
+        return section is CareerEventSection.Chain or CareerEventSection.CareerStory;
     }
 
     public static string EffectLabel(EventEffectKind kind) => kind switch
@@ -138,7 +138,7 @@ public static class CareerEventFormatting
     };
 
     public static bool IsSkill(EventEffectKind kind) =>
-        kind is EventEffectKind.SkillHint or EventEffectKind.SkillId;
+        kind is EventEffectKind.SkillHint or EventEffectKind.SkillGain;
 
     /// <summary>
     /// Zero gets no sign, so 0 shows as "0", 5 as "+5" and -3 as "-3".
@@ -192,7 +192,7 @@ public static class CareerEventFormatting
     {
         var level = HintLevel(effect);
         // A learned skill carries no level; a hint shows its level, e.g. value 3 gives "hint ×3".
-        var badge = effect.Kind == EventEffectKind.SkillId ? "learned" : $"hint ×{level}";
+        var badge = effect.Kind == EventEffectKind.SkillGain ? "learned" : $"hint ×{level}";
         return effect.IsRandom ? $"random · {badge}" : badge;
     }
 
@@ -234,60 +234,60 @@ public static class CareerEventFormatting
         // has none.
         return condition.Kind switch
         {
-            EventConditionKind.ChooseRaceWin => $"Pick the {names} as an objective and win{YearSuffix(condition)}",
-            EventConditionKind.EnterRaceWin => $"Enter the {names} as an optional race and win{YearSuffix(condition)}",
-            EventConditionKind.AvoidRace => $"Do NOT participate in the {names}{YearSuffix(condition)}",
+            EventConditionKind.PickAndWin => $"Pick the {names} as an objective and win{YearSuffix(condition)}",
+            EventConditionKind.DontPickAndWin => $"Enter the {names} as an optional race and win{YearSuffix(condition)}",
+            EventConditionKind.DoNotParticipate => $"Do NOT participate in the {names}{YearSuffix(condition)}",
             EventConditionKind.LoseRace => $"Lose the {names}{YearSuffix(condition)}",
-            EventConditionKind.WinAllRaces => $"Win the following races: {names}",
-            EventConditionKind.WinCountOfRaces =>
+            EventConditionKind.WinAllOf => $"Win the following races: {names}",
+            EventConditionKind.WinSomeOf =>
                 $"Win at least {condition.Count ?? condition.RaceIds.Count} of the following races: {names}",
-            EventConditionKind.WinRaceWithStyle =>
+            EventConditionKind.WinWithStrategy =>
                 $"Win the {names} as a {StyleName(condition.RunningStyle)}{YearSuffix(condition)}",
-            EventConditionKind.WinRaceWithoutStyle =>
+            EventConditionKind.WinWithoutStrategy =>
                 $"Win the {names} with any strategy other than {StyleName(condition.RunningStyle)}{YearSuffix(condition)}",
-            EventConditionKind.WinGradeRaceWithStyle =>
+            EventConditionKind.WinG1WithStrategy =>
                 $"Win a G1 race as {StyleName(condition.RunningStyle)}{TimesSuffix(condition)}",
-            EventConditionKind.UseStyle => $"Use the {StyleName(condition.RunningStyle)} strategy",
-            EventConditionKind.WinGradeRaceOnTrack =>
+            EventConditionKind.UseStrategy => $"Use the {StyleName(condition.RunningStyle)} strategy",
+            EventConditionKind.WinG1AtTrack =>
                 $"Win a G1 race on the {TrackName(condition.TrackId, trackNames)} racetrack{TimesSuffix(condition)}",
-            EventConditionKind.WinRaceOnTrack =>
+            EventConditionKind.WinAtTrack =>
                 $"Win any race on the {TrackName(condition.TrackId, trackNames)} racetrack{TimesSuffix(condition)}",
-            EventConditionKind.WinAnyGradeRace when condition.Count == 1 && condition.CountMax is null => "Win any G1 race",
-            EventConditionKind.WinAnyGradeRace => $"Win {CountRange(condition)} G1 races",
-            EventConditionKind.WinCountInYear => $"Win at least {condition.Count} G1 races during year {condition.Year}",
-            EventConditionKind.WinNoGradeRace => "No previous G1 wins",
-            EventConditionKind.WinAnyGradeRaceBefore => "At least one previous G1 win",
-            EventConditionKind.ConsecutiveWinsThenWin =>
+            EventConditionKind.WinG1Count when condition.Count == 1 && condition.CountMax is null => "Win any G1 race",
+            EventConditionKind.WinG1Count => $"Win {CountRange(condition)} G1 races",
+            EventConditionKind.WinG1CountInYear => $"Win at least {condition.Count} G1 races during year {condition.Year}",
+            EventConditionKind.NeverWonG1 => "No previous G1 wins",
+            EventConditionKind.AlreadyWonG1 => "At least one previous G1 win",
+            EventConditionKind.WinGradedStreak =>
                 $"Get a win streak of {condition.Count}+ graded races (G3, G2, G1)",
-            EventConditionKind.ThenWinRace => $"After the win streak, without breaking it, also win the {names}{YearSuffix(condition)}",
-            EventConditionKind.AtLeastFans => $"Have at least {Fans(condition.Count)} fans",
-            EventConditionKind.AtLeastFansBeforeFinals => $"Have at least {Fans(condition.Count)} fans before the finals",
+            EventConditionKind.WinOnStreak => $"After the win streak, without breaking it, also win the {names}{YearSuffix(condition)}",
+            EventConditionKind.ReachFans => $"Have at least {Fans(condition.Count)} fans",
+            EventConditionKind.ReachFansBeforeFinals => $"Have at least {Fans(condition.Count)} fans before the finals",
             EventConditionKind.TripleCrownRoute => "Select the Triple Crown route",
-            EventConditionKind.PlaceThirdAnyRace => "Place 3rd in any non-objective race",
-            EventConditionKind.ReactToObjective => "Objective-related, but the event varies with your result",
-            EventConditionKind.WinTwice => $"Win the {names} twice",
+            EventConditionKind.ThirdInNonGoalRace => "Place 3rd in any non-objective race",
+            EventConditionKind.MeetCareerGoal => "Objective-related, but the event varies with your result",
+            EventConditionKind.WinRaceTwice => $"Win the {names} twice",
             EventConditionKind.PlaceInRace => $"Place {Ordinal(condition.Count)} or better in the {names}{YearSuffix(condition)}",
             EventConditionKind.DoNotWinRace => $"Do not win the {names}{YearSuffix(condition)}",
-            EventConditionKind.ReactsToHistoricRacesWon => $"The rewards depend on how many {condition.Text} races you have won",
-            EventConditionKind.ReactsToRacesWonOnTrack => $"The rewards depend on how many races you have won at {TrackName(condition.TrackId, trackNames)}",
-            EventConditionKind.FavouriteInRace => $"Be the #{condition.Count} favourite for the race",
+            EventConditionKind.DistanceWinsBranch => $"The rewards depend on how many {condition.Text} races you have won",
+            EventConditionKind.TrackWinsBranch => $"The rewards depend on how many races you have won at {TrackName(condition.TrackId, trackNames)}",
+            EventConditionKind.PopularityFavourite => $"Be the #{condition.Count} favourite for the race",
             EventConditionKind.ClearObjective => $"Clear objective #{condition.Count}",
-            EventConditionKind.AlternativeGradeWins => "Or win at least 5 G1 races before the third year",
-            EventConditionKind.RewardTierChangesAfterDate => "From Senior Year Early May, the rewards for non-objective races change",
-            EventConditionKind.RequiresPromiseFulfilled => "Finish your Fan Promise from the previous event",
-            EventConditionKind.GradeWinsNotRecorded => condition.Text ?? "",
+            EventConditionKind.BrianFiveG1 => "Or win at least 5 G1 races before the third year",
+            EventConditionKind.GoldCityRace => "From Senior Year Early May, the rewards for non-objective races change",
+            EventConditionKind.WinConnectLive => "Finish your Fan Promise from the previous event",
+            EventConditionKind.Descriptive => condition.Text ?? "",
             EventConditionKind.WinRace => $"Win the {names}{YearSuffix(condition)}",
-            EventConditionKind.WinAnyOf => $"Win the {string.Join(" or the ", condition.RaceIds.Select(raceId => RaceName(raceId, raceNames)))}",
+            EventConditionKind.WinAny => $"Win the {string.Join(" or the ", condition.RaceIds.Select(raceId => RaceName(raceId, raceNames)))}",
             EventConditionKind.ParticipateRace => $"Participate in the {names}{YearSuffix(condition)}",
-            EventConditionKind.WinTripleCrown => "Win the Triple Crown",
-            EventConditionKind.WinNavyCrown => "Win the Spring Triple Crown",
-            EventConditionKind.WinRedCrown => "Win the senior Autumn Triple Crown",
-            EventConditionKind.WinTripleTiara => "Win the Triple Tiara",
-            EventConditionKind.WinAndBeatRival => $"Participate in the {names} and beat {RivalName(condition, umaNames)}{YearSuffix(condition)}",
-            EventConditionKind.WinAndLoseToRival => $"Participate in the {names} and lose to {RivalName(condition, umaNames)}{YearSuffix(condition)}",
-            EventConditionKind.BothLose => $"Both you and {RivalName(condition, umaNames)} lose the {names}{YearSuffix(condition)}",
-            EventConditionKind.DateRange => DateText(condition),
-            EventConditionKind.BeatAll => BeatRivalsText(condition),
+            EventConditionKind.TripleCrown => "Win the Triple Crown",
+            EventConditionKind.SpringTripleCrown => "Win the Spring Triple Crown",
+            EventConditionKind.AutumnTripleCrownSenior => "Win the senior Autumn Triple Crown",
+            EventConditionKind.TripleTiara => "Win the Triple Tiara",
+            EventConditionKind.BeatRival => $"Participate in the {names} and beat {RivalName(condition, umaNames)}{YearSuffix(condition)}",
+            EventConditionKind.LoseToRival => $"Participate in the {names} and lose to {RivalName(condition, umaNames)}{YearSuffix(condition)}",
+            EventConditionKind.RivalDraw => $"Both you and {RivalName(condition, umaNames)} lose the {names}{YearSuffix(condition)}",
+            EventConditionKind.Date => DateText(condition),
+            EventConditionKind.BeatRivals => BeatRivalsText(condition),
             _ => condition.Text ?? ""
         };
     }
@@ -370,10 +370,10 @@ public static class CareerEventFormatting
     /// The crown kinds name no races in their wording, so their races are listed elsewhere instead.
     /// </summary>
     public static bool ShowsRaceListSeparately(EventConditionKind kind) => kind is
-        EventConditionKind.WinTripleCrown or
-        EventConditionKind.WinNavyCrown or
-        EventConditionKind.WinRedCrown or
-        EventConditionKind.WinTripleTiara;
+        EventConditionKind.TripleCrown or
+        EventConditionKind.SpringTripleCrown or
+        EventConditionKind.AutumnTripleCrownSenior or
+        EventConditionKind.TripleTiara;
 
     public static string RaceName(int raceId, IReadOnlyDictionary<int, string> raceNames) =>
         raceNames.TryGetValue(raceId, out var name) ? name : $"Race #{raceId}";

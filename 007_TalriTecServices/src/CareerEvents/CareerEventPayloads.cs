@@ -20,7 +20,7 @@ public static class CareerEventPayloads
             .Sum(effect => effect.Kind switch
             {
                 EventEffectKind.SkillHint => effect.Value,
-                EventEffectKind.SkillId => 1,
+                EventEffectKind.SkillGain => 1,
                 _ => 0
             });
 

@@ -9,8 +9,8 @@ namespace TalriTec.Services.CareerEvents;
 public static class EventStatDisplays
 {
     private static readonly EventEffectKind[] AllStatKinds =
-        [EventEffectKind.StatSpeed, EventEffectKind.StatStamina, EventEffectKind.StatPower,
-         EventEffectKind.StatGuts, EventEffectKind.StatWisdom];
+        [EventEffectKind.Speed, EventEffectKind.Stamina, EventEffectKind.Power,
+         EventEffectKind.Guts, EventEffectKind.Wit];
 
     public static List<EventStatDisplay> GroupFrom(IReadOnlyList<UmaEventEffect> effects)
     {
@@ -22,7 +22,7 @@ public static class EventStatDisplays
             {
                 // Kind is fixed to StatSpeed because the group starts with it and every member has
                 // the same value.
-                groups.Add(new EventStatDisplay(true, EventEffectKind.StatSpeed,
+                groups.Add(new EventStatDisplay(true, EventEffectKind.Speed,
                     effects[index].Value, effects[index].ValueText));
                 // Skips all five consumed effects. Anything after the group is scanned again from
                 // there.

@@ -98,7 +98,7 @@ public static class CharacterFilter
         new("Stamina", "Stamina", b => b.Stamina, UmaIcons.SupportType(SupportCardType.Stamina)),
         new("Power", "Power", b => b.Power, UmaIcons.SupportType(SupportCardType.Power)),
         new("Guts", "Guts", b => b.Guts, UmaIcons.SupportType(SupportCardType.Guts)),
-        new("Wit", "Wit", b => b.Wisdom, UmaIcons.SupportType(SupportCardType.Wisdom))
+        new("Wit", "Wit", b => b.Wisdom, UmaIcons.SupportType(SupportCardType.Wit))
     };
 
     public static readonly IReadOnlyList<int> StatBonusThresholds = new[] { 1, 10, 15, 20, 30 };

@@ -32,7 +32,7 @@ public static class CmDecks
             : slots.Select(slot => new DeckSlotEntry(
                 slot.Options.Select(option => new DeckCardEntry(option.SupportId, option.LimitBreak)).ToList(),
                 slot.IsBorrow,
-                ParseFlexType(slot.FlexType) is null ? DeckSlotFlex.None : DeckSlotFlex.Typed,
+                ParseFlexType(slot.FlexType) is null ? DeckSlotFlex.None : DeckSlotFlex.OfType,
                 ParseFlexType(slot.FlexType))).ToList();
 
     /// <summary>Flattens an editor draft into slot entries.</summary>
@@ -57,7 +57,7 @@ public static class CmDecks
                 .Select(option => new CmDeckCardDraft { SupportId = option.SupportId, LimitBreak = option.LimitBreak })
                 .ToList(),
             IsBorrow = entry.IsBorrow,
-            FlexType = entry.Flex == DeckSlotFlex.Typed ? entry.FlexType?.ToString().ToLowerInvariant() : null,
+            FlexType = entry.Flex == DeckSlotFlex.OfType ? entry.FlexType?.ToString().ToLowerInvariant() : null,
         }).ToList();
         // Cards mirrors only the first option of each slot, so option slots count once. Slots left
         // with no options (flex or borrow placeholders) add no card here.
@@ -129,7 +129,7 @@ public static class CmDecks
     private static readonly IReadOnlyList<SupportCardType> TypeOrder =
     [
         SupportCardType.Speed, SupportCardType.Stamina, SupportCardType.Power,
-        SupportCardType.Guts, SupportCardType.Wisdom, SupportCardType.Friend, SupportCardType.Group,
+        SupportCardType.Guts, SupportCardType.Wit, SupportCardType.Friend, SupportCardType.Group,
     ];
 
     /// <summary>Each occupied slot's card type, full-slot order, borrow included.</summary>
@@ -145,7 +145,7 @@ public static class CmDecks
             {
                 if (supports.TryGetValue(card.SupportId, out var summary)) types.Add(summary.Type);
             }
-            else if (entry.Flex == DeckSlotFlex.Typed && entry.FlexType is { } flexType) types.Add(flexType);
+            else if (entry.Flex == DeckSlotFlex.OfType && entry.FlexType is { } flexType) types.Add(flexType);
         }
         return types;
     }

@@ -1,5 +1,4 @@
 using TalriTec.Common.Models;
-using TalriTec.Data.Jsonv2.Records;
 using TalriTec.Services.Shared;
 
 namespace TalriTec.Services.Cm;

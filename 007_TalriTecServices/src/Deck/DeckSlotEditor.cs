@@ -109,7 +109,7 @@ public sealed class DeckSlotEditor
 
     private bool IsWorthWriting(int index) =>
         !slots[index].IsEmpty ||
-        slots[index].Flex != DeckSlotFlex.Open ||
+        slots[index].Flex != DeckSlotFlex.None ||
         slots[index].IsBorrow != (index == defaultBorrowSlot);
 
     public bool IsInDeck(int supportId) =>
@@ -121,7 +121,7 @@ public sealed class DeckSlotEditor
 
     /// <summary>The first slot a new drop should fill; -1 when none is open.</summary>
     public int FirstSlotFor() => Array.FindIndex(
-        slots, slot => slot.IsEmpty && slot.Flex == DeckSlotFlex.Open);
+        slots, slot => slot.IsEmpty && slot.Flex == DeckSlotFlex.None);
 
     public DeckPlacementResult AddCard(UmaSupportCard card, int limitBreak)
     {
@@ -237,7 +237,7 @@ public sealed class DeckSlotEditor
         }
         var slot = slots[change.SlotIndex];
         slot.Flex = change.Flex;
-        slot.FlexType = change.Flex == DeckSlotFlex.TypeSlot ? change.FlexType : null;
+        slot.FlexType = change.Flex == DeckSlotFlex.OfType ? change.FlexType : null;
         RebuildDerived();
     }
 
@@ -294,7 +294,7 @@ public sealed class DeckSlotEditor
         {
             return;
         }
-        slot.Flex = DeckSlotFlex.Open;
+        slot.Flex = DeckSlotFlex.None;
         slot.FlexType = null;
     }
 

@@ -25,9 +25,9 @@ public static class PlannerFormatters
         // shows 0.
         return option.Kind switch
         {
-            CareerGoalKind.Placement => PlacementText(option.RequiredPlacement),
-            CareerGoalKind.RacePlacement => $"Place {Ordinal(option.RequiredPlacement)} in {option.Count ?? 1} {option.GradeLabel ?? "race"}",
-            CareerGoalKind.Fans => $"≥ {option.FanCount.GetValueOrDefault():N0} Fans",
+            CareerGoalKind.Race => PlacementText(option.RequiredPlacement),
+            CareerGoalKind.GradePlacement => $"Place {Ordinal(option.RequiredPlacement)} in {option.Count ?? 1} {option.GradeLabel ?? "race"}",
+            CareerGoalKind.FanCount => $"≥ {option.FanCount.GetValueOrDefault():N0} Fans",
             _ => ""
         };
     }
@@ -35,7 +35,7 @@ public static class PlannerFormatters
     /// <summary>
     /// True only for exactly one option that is a placement at a specific race.
     /// </summary>
-    public static bool IsFixedRace(UmaCareerGoal goal) => goal.Options is [{ Kind: CareerGoalKind.Placement, RaceId: not null }];
+    public static bool IsFixedRace(UmaCareerGoal goal) => goal.Options is [{ Kind: CareerGoalKind.Race, RaceId: not null }];
 
     public static readonly string[] CalendarMonths = CareerTurns.CalendarMonths;
 

@@ -7,16 +7,6 @@ public enum SkillChangeKind
     Modified,
 }
 
-public enum SkillMechanicsView
-{
-    /// <summary>
-    /// Simple is the default value of the mechanics view.
-    /// </summary>
-    Simple,
-    Detailed,
-    Combined,
-}
-
 public enum SkillSort
 {
     Name,

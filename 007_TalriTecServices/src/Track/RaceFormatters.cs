@@ -2,6 +2,12 @@ using System.Collections.Generic;
 
 namespace TalriTec.Services.Track;
 
+public static class RaceFormatters
+{
+    /// <summary>Wraps a lap percentage into 0 (inclusive) to 100 (exclusive).</summary>
+    public static double Wrap(double percent) => ((percent % 100.0) + 100.0) % 100.0;
+}
+
 public record Landmark(
     string Label,
     double FromMeters,

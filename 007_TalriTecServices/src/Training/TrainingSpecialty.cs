@@ -14,7 +14,7 @@ public static class TrainingSpecialty
         SupportCardType.Stamina => TrainingType.Stamina,
         SupportCardType.Power => TrainingType.Power,
         SupportCardType.Guts => TrainingType.Guts,
-        SupportCardType.Wisdom => TrainingType.Wit,
+        SupportCardType.Wit => TrainingType.Wit,
         _ => null,
     };
 

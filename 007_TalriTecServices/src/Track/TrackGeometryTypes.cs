@@ -1,4 +1,3 @@
-using TalriTec.Common.Models.Events;
 
 namespace TalriTec.Services.Track;
 
