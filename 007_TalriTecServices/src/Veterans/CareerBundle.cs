@@ -4,7 +4,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using TalriTec.Common.Compression;
 
 namespace TalriTec.Services.Veterans;
 

@@ -3,16 +3,18 @@ namespace TalriTec.Services.Veterans;
 public enum MatchQuality
 {
     /// <summary>
-    /// Missing is the default value, ordered below Uncertain and Confident.
+    /// Missing is the default value, ordered below Plausible and Confident.
     /// </summary>
     Missing,
-    Uncertain,
+    Plausible,
     Confident,
+    /// <summary>The capture app's name for Missing: nothing was read.</summary>
+    None = Missing,
 }
 
 public enum ReviewIconKind
 {
-    Character,
+    Card,
     Skill,
     Support,
 }
@@ -25,7 +27,7 @@ public enum ReviewIssueKind
     Grade,
     Skill,
     DeckSlot,
-    Record,
+    RaceOutcome,
     Spark,
 }
 
@@ -49,14 +51,6 @@ public enum ScreenshotFields
     /// All is 511, every bit from Card to Parents set; a new field needs All raised to match.
     /// </summary>
     All = 511,
-}
-
-public enum VeteranSkillSource
-{
-    Uma,
-    Hint,
-    Event,
-    Upgrade,
 }
 
 public enum VeteranSort

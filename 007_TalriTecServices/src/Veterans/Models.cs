@@ -38,6 +38,6 @@ public record ScreenshotMatch(
                                                || Skills.Count > 0 || Deck.Count > 0 || Record.Keep);
 
     public int UncertainCount => new[] {CardId.Quality, Rating.Quality, Stats.Quality, Build.Quality}
-        .Count(quality => quality == MatchQuality.Uncertain)
-        + Skills.Count(skill => skill.Quality == MatchQuality.Uncertain);
+        .Count(quality => quality == MatchQuality.Plausible)
+        + Skills.Count(skill => skill.Quality == MatchQuality.Plausible);
 }

@@ -6,7 +6,7 @@ public readonly record struct ReviewCell(ReviewIssueKind Kind, string Name)
 {
     public static ReviewCell Card { get; } = new(ReviewIssueKind.Card, "");
     public static ReviewCell Rating { get; } = new(ReviewIssueKind.Rating, "");
-    public static ReviewCell Record { get; } = new(ReviewIssueKind.Record, "");
+    public static ReviewCell Record { get; } = new(ReviewIssueKind.RaceOutcome, "");
     public static ReviewCell Stat(string name) => new(ReviewIssueKind.Stat, name);
     public static ReviewCell Grade(string name) => new(ReviewIssueKind.Grade, name);
 }

@@ -10,7 +10,7 @@ public sealed record ReviewIssue
     public string ReadText { get; init; } = "";
     public string Reading { get; init; } = "";
     public required MatchQuality Quality { get; init; }
-    public ReadSource Source { get; init; } = ReadSource.None;
+    public ReadSource? Source { get; init; }
     public IReadOnlyList<ReviewChoice> Choices { get; init; } = Array.Empty<ReviewChoice>();
     public Func<string, IReadOnlyList<ReviewChoice>>? Search { get; init; }
     public Action<string>? Enter { get; init; }

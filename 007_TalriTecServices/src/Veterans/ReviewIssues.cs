@@ -61,7 +61,7 @@ public static class ReviewIssues {
             review.SetCard(card.CardId);
             review.Settle(ReviewCell.Card);
         },
-        new ReviewIcon(ReviewIconKind.Character, card.CardId));
+        new ReviewIcon(ReviewIconKind.Card, card.CardId));
 
     /// <summary>The same uma is a different uma per region, so the line says which it is.</summary>
     private static string CardName(UmaCharacterCardSummary card) {
@@ -228,7 +228,7 @@ public static class ReviewIssues {
         // empty deck the record is never offered, even with everything set.
         if (review.Match.Deck.Count == 0 || !Raise(review.Match.Record.Quality, review.IsSettled(ReviewCell.Record), everything)) return;
         issues.Add(new ReviewIssue {
-            Kind = ReviewIssueKind.Record,
+            Kind = ReviewIssueKind.RaceOutcome,
             Label = "Races run and won",
             ReadText = review.Match.Record.ReadText,
             Reading = $"{review.Record.Starts} run, {review.Record.Wins} won",

@@ -228,7 +228,7 @@ public static class ScreenshotMatcher
         {
             return MatchedField<int>.Missing(0);
         }
-        var quality = rating is >= 100 and <= VeteranRanks.TopRating ? MatchQuality.Confident : MatchQuality.Plausible;
+        var quality = rating >= 100 && rating <= VeteranRanks.TopRating ? MatchQuality.Confident : MatchQuality.Plausible;
         return new MatchedField<int>(rating.Value, quality, reading.Rating.Text, Source(shot, reading.Rating.Region));
     }
 
@@ -243,10 +243,10 @@ public static class ScreenshotMatcher
             ReadValue value = slot < reading.Stats.Count ? reading.Stats[slot] : ReadValue.Missing;
             int? number = Number(value.Text);
             // Zero is treated as an unread cell, so it makes the whole stat block missing.
-            MatchQuality quality = number is null or 0
+            MatchQuality cellQuality = number is null or 0
                 ? MatchQuality.Missing
                 : number is >= MinStat and <= MaxStat ? MatchQuality.Confident : MatchQuality.Plausible;
-            cells.Add(new MatchedStat(ScreenshotReading.StatNames[slot], number ?? 0, quality, Source(shot, value.Region)));
+            cells.Add(new MatchedStat(ScreenshotReading.StatNames[slot], number ?? 0, cellQuality, Source(shot, value.Region)));
         }
         var raw = Join(reading.Stats);
         // One missing cell drops the whole stat block to empty, while the per-cell results still
@@ -279,9 +279,9 @@ public static class ScreenshotMatcher
             {
                 build = build.With(name, letter);
             }
-            var quality = letter.Length == 0 ? MatchQuality.Missing
+            var cellQuality = letter.Length == 0 ? MatchQuality.Missing
                 : grade !.Confidence >= ConfidentMarker ? MatchQuality.Confident : MatchQuality.Plausible;
-            cells.Add(new MatchedGrade(name, letter, quality, Source(shot, grade?.Region)));
+            cells.Add(new MatchedGrade(name, letter, cellQuality, Source(shot, grade?.Region)));
         }
         // A build with at least one grade is kept even when others are missing; those make it
         // plausible, not missing.

@@ -72,7 +72,7 @@ public sealed class ScreenshotReview
 	public IReadOnlyList<ReviewSkill> KeptSkills => new List<ReviewSkill>(Skills.Where(skill => skill.Kept));
 
 	public int CleanCount => Count(MatchQuality.Confident);
-	public int CheckCount => Count(MatchQuality.Uncertain);
+	public int CheckCount => Count(MatchQuality.Plausible);
 	public int UnreadCount => Count(MatchQuality.Missing);
 
 	// Whether a field is currently kept.

@@ -10,7 +10,7 @@ public static class SparkCatalog
 
 	// The picker's own source: every white spark, by name.
 	public static IReadOnlyList<UmaSpark> Whites(IEnumerable<UmaSpark> catalogue)
-		=> catalogue.Where(spark => spark.Kind >= SparkKind.White1).OrderBy(spark => spark.Name, StringComparer.OrdinalIgnoreCase).ThenBy(spark => spark.GroupId).ToList();
+		=> catalogue.Where(spark => spark.Kind >= SparkKind.Skill).OrderBy(spark => spark.Name, StringComparer.OrdinalIgnoreCase).ThenBy(spark => spark.GroupId).ToList();
 
 	// The list, ranked and cut off. Sparks already taken stay out.
 	public static IReadOnlyList<UmaSpark> Search(IReadOnlyList<UmaSpark> whites, string term, IReadOnlySet<int> taken, int limit = 30)

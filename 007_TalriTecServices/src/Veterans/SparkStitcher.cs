@@ -149,7 +149,7 @@ public static class SparkStitcher
                   ?? Nearest(normalized, keys);
         var quality = key is null
             ? MatchQuality.Missing
-            : row.StarsConfidence > 0.5 ? MatchQuality.Exact : MatchQuality.Fuzzy;
+            : row.StarsConfidence > 0.5 ? MatchQuality.Confident : MatchQuality.Plausible;
         return new MatchedSpark(kind, 0, key ?? "", key ?? "", row.Stars, quality, row.Text, source);
     }
 
@@ -190,11 +190,11 @@ public static class SparkStitcher
         var second = 1.0;
         foreach (var spark in catalogue)
         {
-            // With no kind given, only white kinds (Single, Double, Triple, Other) are searched;
+            // With no kind given, only white kinds (Skill, Race, Scenario, Limited) are searched;
             // otherwise only that kind.
             if (kind is null
-                    ? spark.Kind is not (SparkKind.Single or SparkKind.Double
-                          or SparkKind.Triple or SparkKind.Other)
+                    ? spark.Kind is not (SparkKind.Skill or SparkKind.Race
+                          or SparkKind.Scenario or SparkKind.Limited)
                     : spark.Kind != kind)
                 continue;
             var error = ScreenshotMatcher.NameErrorRate(name, spark.Name);
@@ -210,7 +210,7 @@ public static class SparkStitcher
         }
 
         var quality = ScreenshotMatcher.Clear(bestError, second) && row.StarsConfidence > 0.5
-            ? MatchQuality.Exact : MatchQuality.Fuzzy;
+            ? MatchQuality.Confident : MatchQuality.Plausible;
         return new MatchedSpark(kind?.ToString() ?? "White", best.GroupId, "",
             best.Name, row.Stars, quality, row.Text, source);
     }

@@ -53,7 +53,7 @@ public static class VeteranDeckImport
             var card = bySlot.GetValueOrDefault(slot);
             entries.Add(new DeckSlotEntry(
                     card is null ? [] : [new DeckCardEntry(card.SupportId, card.LimitBreak)],
-                    card?.Borrowed ?? false));
+                    card?.Borrowed ?? false, default, null));
         }
 
         return entries;
@@ -70,7 +70,7 @@ public static class VeteranDeckImport
             var card = deck is not null && slot < deck.Count ? deck[slot] : null;
             entries.Add(new DeckSlotEntry(
                 card is not null && card.IsSet ? [new DeckCardEntry(card.SupportId, card.LimitBreak)] : [],
-                card?.Borrowed ?? false));
+                card?.Borrowed ?? false, default, null));
         }
 
         return entries;

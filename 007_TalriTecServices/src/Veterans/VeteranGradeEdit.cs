@@ -1,5 +1,4 @@
 using TalriTec.Abstractions;
-using TalriTec.Common.Display;
 
 namespace TalriTec.Services.Veterans;
 

@@ -236,7 +236,7 @@ public sealed class VeteranState : IAsyncDisposable
     }
 
     private static List<VeteranDeckCard> EmptyDeck() =>
-        Enumerable.Range(0, 6).Select(_ => new VeteranDeckCard(cardId: 0, limitBreak: 0, favorite: false)).ToList();
+        Enumerable.Range(0, 6).Select(_ => new VeteranDeckCard(SupportId: 0, LimitBreak: 0, Borrowed: false)).ToList();
 
     /// <summary>
     ///     Two unset parent slots; "" is the unset sentinel.

@@ -11,13 +11,13 @@ public static class VeteranStatsView
     /// </summary>
     public static IReadOnlyList<VeteranStatColumn> Columns(VeteranStats stats) =>
     [
-        ..(int[]) [
+        ..((int[]) [
             stats.Speed,
             stats.Stamina,
             stats.Power,
             stats.Guts,
             stats.Wisdom
-        ].Select((value, index) => new VeteranStatColumn(
+        ]).Select((value, index) => new VeteranStatColumn(
             CmFormatters.Stats[index].Key,
             CmFormatters.Stats[index].Label,
             CmFormatters.StatColors[index],

@@ -1,6 +1,4 @@
 using TalriTec.Abstractions;
-using TalriTec.Common.Ocr;
-using TalriTec.Common.Support;
 using TalriTec.Data;
 
 namespace TalriTec.Services.Veterans;
