@@ -9,8 +9,8 @@ namespace TalriTec.Services.CareerEvents;
 public record EventSearchRow(UmaCareerEvent Event,
     EventOwnerKind OwnerKind,
     string OwnerName,
-    string OwnerTitle,
-    int? OwnerId)
+    string? OwnerTitle = null,
+    int? OwnerId = null)
 {
     public SupportCardType? OwnerType { get; init; }
 }

@@ -8,7 +8,7 @@ public sealed record CharacterBrowseState
 {
     public string Search { get; init; } = "";
     public BrowseSort Sort { get; init; } = BrowseSort.Newest;
-    public BrowseSortDirection Direction { get; init; } = BrowseSortDirection.Desc;
+    public BrowseSortDirection Direction { get; init; } = BrowseSortDirection.Descending;
     public List<int> Rarities { get; init; } = new();
     public List<AptitudeCriterion> Aptitudes { get; init; } = new();
     public List<StatBonusCriterion> StatBonuses { get; init; } = new();

@@ -7,12 +7,15 @@ public static class CmFormatters
     public static readonly IReadOnlyList<(string Code, string Label)> Styles =
         [("front", "Front"), ("pace", "Pace"), ("late", "Late"), ("end", "End")];
 
-    /// <summary>The five stats in sheet order: their name and stat sprite file.</summary>
-    public static readonly IReadOnlyList<(string Name, string Icon)> Stats =
+    /// <summary>The five stats in sheet order: the stat's name, and the sprite file that labels it.</summary>
+    public static readonly IReadOnlyList<(string Key, string Label)> Stats =
     [
         ("Speed", "card_type_spd.png"), ("Stamina", "card_type_stam.png"), ("Power", "card_type_pwr.png"),
         ("Guts", "card_type_gut.png"), ("Wit", "card_type_wit.png"),
     ];
+
+    /// <summary>Stat colours, in sheet order.</summary>
+    public static readonly IReadOnlyList<string> StatColors = ["#378ADD", "#E24B4A", "#EF9F27", "#D85A30", "#639922"];
 
     /// <summary>The stat keys factor sheets store, in sheet order.</summary>
     public static readonly IReadOnlyList<string> StatKeys = ["spd", "sta", "pwr", "guts", "wit"];
@@ -23,7 +26,7 @@ public static class CmFormatters
         for (var index = 0; index < StatKeys.Count; index++)
         {
             if (string.Equals(StatKeys[index], stat, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(Stats[index].Name, stat, StringComparison.OrdinalIgnoreCase))
+                || string.Equals(Stats[index].Key, stat, StringComparison.OrdinalIgnoreCase))
                 return index;
         }
         return -1;

@@ -15,13 +15,13 @@ public static class CmScheduleStops
     public static IReadOnlyList<CmStop> Of(CmSchedule schedule) =>
         new[]
         {
-            new CmStop("League Selection", schedule.Signup, IsDerived: false),
-            new CmStop("Round 1", schedule.Round1, IsDerived: false),
-            new CmStop("Round 2", schedule.Round2, IsDerived: false),
-            new CmStop("Registration", CmScheduleTemplate.EntryCloseOf(schedule), IsDerived: true),
-            new CmStop("Matching", CmScheduleTemplate.MatchingOpenOf(schedule), IsDerived: true),
-            new CmStop("Finals", schedule.Finals, IsDerived: false),
-            new CmStop("End", CmScheduleTemplate.EndOf(schedule), IsDerived: true),
+            new CmStop("League Selection", schedule.Signup, IsMinor: false),
+            new CmStop("Round 1", schedule.Round1, IsMinor: false),
+            new CmStop("Round 2", schedule.Round2, IsMinor: false),
+            new CmStop("Registration", CmScheduleTemplate.EntryCloseOf(schedule), IsMinor: true),
+            new CmStop("Matching", CmScheduleTemplate.MatchingOpenOf(schedule), IsMinor: true),
+            new CmStop("Finals", schedule.Finals, IsMinor: false),
+            new CmStop("End", CmScheduleTemplate.EndOf(schedule), IsMinor: true),
         }
         .DistinctBy(stop => stop.At)
         .ToList();

@@ -122,9 +122,9 @@ public static class DeckAggregator
             AddCardValue(values, unique.TypeId, unique.Name, unique.Value);
         }
 
-        // Conditional unique effects are resolved under a fixed context of zeros and no rain, so
+        // Conditional unique effects are resolved under a fixed context of zeros and no full bond, so
         // they give the value for that case only.
-        var context = new ConditionalUniqueEffectResolver.Context(0, 0, IsRaining: false);
+        var context = new ConditionalUniqueEffectResolver.Context(0, 0, IsFullBond: false);
 
         foreach (var unique in card.UniqueEffects.Where(unique => unique.IsConditional))
         {

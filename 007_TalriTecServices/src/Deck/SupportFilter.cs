@@ -45,7 +45,7 @@ public static class SupportFilter
         if (filter.SkillCriteria.Count == 0)
             return true;
 
-        return filter.SkillMatch == MatchMode.Any
+        return filter.SkillMatch == SkillMatchMode.Any
             ? filter.SkillCriteria.Any(criterion => GrantsSkill(support.SupportId, criterion, sources))
             : filter.SkillCriteria.All(criterion => GrantsSkill(support.SupportId, criterion, sources));
     }

@@ -33,8 +33,8 @@ public static class CompareUniqueEffects
         }
     }
 
-    /// <summary>True when the card carries a unique whose value the user can set (multi-value or range).</summary>
+    /// <summary>True when the card carries a unique whose value the user can set (stepper or slider).</summary>
     public static bool HasConfigurable(UmaSupportCard card)
         => card.UniqueEffects.Any(unique => unique.IsConditional
-            && SupportUniqueEffects.SpecFor(unique).Kind is UniqueControlKind.MultiValue or UniqueControlKind.Range);
+            && SupportUniqueEffects.SpecFor(unique).Kind is UniqueControlKind.Stepper or UniqueControlKind.Slider);
 }

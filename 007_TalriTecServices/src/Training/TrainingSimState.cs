@@ -43,7 +43,7 @@ public sealed class TrainingSimState
 
     /// <summary>Worn Daytona Gear for a training, or none outside a MANT run.</summary>
     public MantTileState MantFor(TrainingType facility)
-        => MantAvailable ? new MantTileState(MantMegaphone, MantAnkleWeights) : MantTileState.None;
+        => MantAvailable ? new MantTileState(MantMegaphone ?? default, MantAnkleWeights ?? default) : MantTileState.None;
 
     public bool GrandLiveAvailable => Scenario == TrainingScenario.GrandLive;
 
@@ -189,11 +189,11 @@ public sealed class TrainingSimState
         var cards = PlacedOn(facility).ToList();
         var npcs = AoharuNpcsOn(facility).ToList();
 
-        // The first count uses >=, so a Burst or Extreme spirit is also counted as an InnerFire
-        // one; e.g. one InnerFire card and one Extreme NPC give 2 there and 1 in the Extreme slot.
+        // The first count uses >=, so a Burst or Extreme spirit is also counted as a Flame
+        // one; e.g. one Flame card and one Extreme NPC give 2 there and 1 in the Extreme slot.
         return new AoharuTileState(
-            cards.Count(card => card.Spirit >= AoharuSpirit.InnerFire)
-                + npcs.Count(npc => npc.Spirit >= AoharuSpirit.InnerFire),
+            cards.Count(card => card.Spirit >= AoharuSpirit.Flame)
+                + npcs.Count(npc => npc.Spirit >= AoharuSpirit.Flame),
             0,
             cards.Count(card => card.Spirit == AoharuSpirit.Burst)
                 + npcs.Count(npc => npc.Spirit == AoharuSpirit.Burst),
