@@ -1,4 +1,7 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using TalriTec.Abstractions;
+using TalriTec.Data;
 using TalriTec.Common.Models;
 using TalriTec.Services;
 using TalriTec.Services.Track;
@@ -93,15 +96,24 @@ public class TopLevelTests
     }
 
     [Fact]
-    public void TrackCourseCatalogResolvesFacts()
+    public void TrackCourseCatalogResolvesTheSampleDatasetsFacts()
     {
-        var dir = Path.Combine(AppContext.BaseDirectory, "Data", "static");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "racetrack-data.json"), System.Text.Json.JsonSerializer.Serialize(
-            new Dictionary<string, TrackCourse> { ["k"] = TrackGeometry.SampleCourse }, TalriTec.Common.UmaJson.Options));
-        var facts = new TrackCourseCatalog(new TalriTec.Data.Support.StaticDataFiles(new TalriTec.Data.Support.DataPaths())).Resolve("k")!.Facts;
+        var facts = new TrackCourseCatalog(new TalriTec.Data.Support.StaticDataFiles(new TalriTec.Data.Support.DataPaths())).Resolve("10501")!.Facts;
         Assert.Equal(("Nakayama", "Long", "Turf", "Right", 6, 310),
             (facts.Venue, facts.DistanceCategory, facts.SurfaceName, facts.Direction, facts.Corners, facts.FinalStraightMeters));
+    }
+
+    [Fact]
+    public async Task AddUmaServicesServesImagesAndEpithets()
+    {
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(
+            [KeyValuePair.Create("GameData:Source", (string?)"Json"), KeyValuePair.Create("Api:BaseUrl", (string?)"http://localhost:5080/")]).Build();
+        var services = new ServiceCollection().AddLogging().AddUmaData(configuration).AddUmaServices(configuration).BuildServiceProvider();
+
+        Assert.Equal("http://localhost:5080/api/v1/images/support-cards/30028/thumb.webp",
+            services.GetRequiredService<IImageProvider>().SupportCardThumbnailUrl(30028));
+        var epithets = await services.GetRequiredService<IEpithetProvider>().GetAsync();
+        Assert.Equal(["Dirt G1 Winner"], epithets.Where(epithet => epithet.Reward.StatCount == 3).Select(epithet => epithet.Name));
     }
 
     private sealed class FakeRosters(IReadOnlyList<RosterSummary> rosters, string? selected) : IRosterManager
