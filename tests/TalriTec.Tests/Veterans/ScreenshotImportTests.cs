@@ -1,6 +1,8 @@
+using System.Text.Json;
 using Microsoft.Extensions.Logging.Abstractions;
 using TalriTec.Abstractions;
 using TalriTec.Common.Models;
+using TalriTec.Data.Support;
 using TalriTec.Services.Veterans;
 
 namespace TalriTec.Tests.Veterans;
@@ -22,11 +24,18 @@ public class ScreenshotImportTests
     ];
     static readonly ReadRect Box = new(0, 0, 10, 10);
     static string Signature(Func<int, int> value) => string.Concat(Enumerable.Range(0, 48).Select(i => value(i).ToString("x2")));
-    static readonly Dictionary<int, SupportTileHash> Tiles = new()
+
+    /// <summary>The tile catalogue as the app loads it, from the static data file.</summary>
+    static IReadOnlyDictionary<int, SupportTileHash> Tiles()
     {
-        [30028] = new() { Id = 30028, Hash = "0000000000000000", Signature = Signature(i => i * 5) },
-        [30029] = new() { Id = 30029, Hash = "ffffffffffffffff", Signature = Signature(i => (47 - i) * 5) },
-    };
+        var folder = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Data", "static")).FullName;
+        File.WriteAllText(Path.Combine(folder, "support-card-hashes.json"), JsonSerializer.Serialize(new[]
+        {
+            new SupportTileHash { Id = 30028, Hash = "0000000000000000", Signature = Signature(i => i * 5) },
+            new SupportTileHash { Id = 30029, Hash = "ffffffffffffffff", Signature = Signature(i => (47 - i) * 5) },
+        }));
+        return new SupportTileCatalog(new StaticDataFiles(new DataPaths())).Tiles;
+    }
 
     static ReadSparkRow Row(string text, string kind, int stars, int y, double starsConfidence = 0.9) =>
         new(text, kind, stars, starsConfidence, 0.9, 0, 0, Box) { ContentY = y };
@@ -55,7 +64,8 @@ public class ScreenshotImportTests
             ],
         };
         ScreenshotReading[] readings = [careerInfo, inspiration];
-        var matches = readings.Select((reading, shot) => ScreenshotMatcher.Match(reading, Cards, Skills, shot, Tiles)).ToList();
+        var tiles = Tiles();
+        var matches = readings.Select((reading, shot) => ScreenshotMatcher.Match(reading, Cards, Skills, shot, tiles)).ToList();
         return ScreenshotReview.Of(ScreenshotMerge.Of(matches), SparkStitcher.Stitch(readings, Sparks), Cards);
     }
 
