@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using TalriTec.Common;
+using TalriTec.Services;
 using TalriTec.Services.Veterans;
 
 namespace TalriTec.Capture.Library;
@@ -15,6 +16,9 @@ public sealed class ImageCache(string directory) : IDisposable
 
     private const string ImagesApi = "api/v1/images/";
 
+    // Site-relative, so they resolve against the site's address.
+    private static readonly ImageProvider Urls = new(new ApiOptions());
+
     private readonly HttpClient http = new() { BaseAddress = Site(), Timeout = TimeSpan.FromSeconds(15) };
     private readonly CancellationTokenSource closing = new();
     private readonly ConcurrentDictionary<string, Task<string?>> located = new();
@@ -22,16 +26,16 @@ public sealed class ImageCache(string directory) : IDisposable
     public static string DefaultDirectory { get; } = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TeioStep Capture", "images");
 
-    /// <summary>A card icon, a skill icon by its icon id, or a support thumb.</summary>
+    /// <summary>A card icon, a skill icon by its icon id, or a support thumb, at the site's image URLs.</summary>
     public Task<string?> PathAsync(ReviewIcon icon, CancellationToken token) => AssetAsync(icon.Kind switch
     {
-        ReviewIconKind.Card => $"img/characters/icons/{icon.Id}.png",
-        ReviewIconKind.Skill => $"img/skills/icons/{icon.Id}.png",
-        _ => $"{ImagesApi}support-cards/{icon.Id}/thumb.webp",
+        ReviewIconKind.Card => Urls.CharacterIconUrl(icon.Id),
+        ReviewIconKind.Skill => Urls.SkillIconUrl(icon.Id),
+        _ => Urls.SupportCardThumbnailUrl(icon.Id),
     }, token);
 
     /// <summary>The local file for a site path: a copy shipped in Images, one fetched before, or one fetched now.</summary>
-    public Task<string?> AssetAsync(string sitePath, CancellationToken token) => located.GetOrAdd(sitePath, LocateAsync);
+    public Task<string?> AssetAsync(string sitePath, CancellationToken token) => located.GetOrAdd(sitePath.TrimStart('/'), LocateAsync);
 
     public void Dispose()
     {
