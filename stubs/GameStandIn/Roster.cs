@@ -24,7 +24,10 @@ public sealed record StandInVeteran(
 
 public static class Roster
 {
-    /// <summary>The support cards the decks draw from: id and name, as the sample dataset holds them.</summary>
+    /// <summary>
+    /// The support cards the stand-in draws: id and name, as the sample dataset holds them. The decks hold
+    /// only its global ones, as the game does.
+    /// </summary>
     public static readonly IReadOnlyDictionary<int, string> Supports = new Dictionary<int, string>
     {
         [30001] = "Tailwind Promise", [30002] = "Forge of Will", [30003] = "Quiet Current",
@@ -40,7 +43,7 @@ public static class Roster
                 new("Gale's Refrain", 5), new("Straightaway Adept", 1, "◎"), new("Corner Recovery", 1, "○"),
                 new("Early Lead", 1), new("Rainy Days", 1), new("Steady Pace", 1), new("Focused Mind", 1),
             ],
-            [new(30001, 4), new(30002, 3), new(30003, 2), new(30004, 4), new(30005, 0), null],
+            [new(30001, 4), new(30002, 3), new(30003, 2), new(30005, 0), null, null],
             24, 9,
             [
                 new("Trainee", [new("Stat", "Speed", 3), new("Aptitude", "Turf", 2), new("Unique", "Gale's Refrain", 1),
@@ -54,7 +57,7 @@ public static class Roster
         new(100201, "Ember Crown", "[Crimson Pace]", 9875, [820, 1010, 760, 540, 488],
             ["B", "A", "G", "C", "A", "A", "A", "B", "E", "G"],
             [new("Crimson Surge", 5), new("Early Lead", 1), new("Focused Mind", 1, "◎"), new("Corner Recovery", 1)],
-            [new(30005, 1), new(30002, 4), new(30004, 2), new(30003, 3), new(30001, 1, true), null],
+            [new(30005, 1), new(30002, 4), new(30003, 3), new(30001, 1, true), null, null],
             18, 5,
             [
                 new("Trainee", [new("Stat", "Stamina", 3), new("Aptitude", "Dirt", 1), new("White", "Early Lead", 1)]),
@@ -63,12 +66,12 @@ public static class Roster
         new(100301, "Tidal Verse", "[Harbor Lights]", 11020, [950, 700, 1040, 805, 660],
             ["A", "F", "D", "B", "A", "C", "D", "A", "A", "F"],
             [new("Harbor Glow", 5), new("Corner Recovery", 1, "◎"), new("Steady Pace", 1), new("Rainy Days", 1)],
-            [new(30004, 2), new(30005, 4), new(30003, 3), new(30001, 0), new(30002, 4, true), null],
+            [new(30005, 4), new(30003, 3), new(30001, 0), new(30002, 4, true), null, null],
             21, 7,
             [
                 new("Trainee", [new("Stat", "Guts", 2), new("Aptitude", "Late", 3),
                     new("White", "Straightaway Adept", 2)]),
-                new("First Legacy", [new("Stat", "Wisdom", 1), new("Aptitude", "Medium", 2), new("White", "Early Lead", 1)]),
+                new("First Legacy", [new("Stat", "Wit", 1), new("Aptitude", "Medium", 2), new("White", "Early Lead", 1)]),
             ],
             ["Harbor Stakes 1st"]),
     ];

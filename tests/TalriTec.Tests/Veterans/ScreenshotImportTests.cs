@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Microsoft.Extensions.Logging.Abstractions;
 using TalriTec.Abstractions;
 using TalriTec.Common.Models;
@@ -23,19 +22,8 @@ public class ScreenshotImportTests
         new() { GroupId = 100201, Name = "Innocent Silence", Kind = SparkKind.Unique },
     ];
     static readonly ReadRect Box = new(0, 0, 10, 10);
-    static string Signature(Func<int, int> value) => string.Concat(Enumerable.Range(0, 48).Select(i => value(i).ToString("x2")));
-
-    /// <summary>The tile catalogue as the app loads it, from the static data file.</summary>
-    static IReadOnlyDictionary<int, SupportTileHash> Tiles()
-    {
-        var folder = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Data", "static")).FullName;
-        File.WriteAllText(Path.Combine(folder, "support-card-hashes.json"), JsonSerializer.Serialize(new[]
-        {
-            new SupportTileHash { Id = 30028, Hash = "0000000000000000", Signature = Signature(i => i * 5) },
-            new SupportTileHash { Id = 30029, Hash = "ffffffffffffffff", Signature = Signature(i => (47 - i) * 5) },
-        }));
-        return new SupportTileCatalog(new StaticDataFiles(new DataPaths())).Tiles;
-    }
+    /// <summary>The tile catalogue as the app loads it, from the shipped static data file.</summary>
+    static IReadOnlyDictionary<int, SupportTileHash> Tiles() => new SupportTileCatalog(new StaticDataFiles(new DataPaths())).Tiles;
 
     static ReadSparkRow Row(string text, string kind, int stars, int y, double starsConfidence = 0.9) =>
         new(text, kind, stars, starsConfidence, 0.9, 0, 0, Box) { ContentY = y };
@@ -49,7 +37,7 @@ public class ScreenshotImportTests
             [new("Right-Handed Lvl 1", 1, "", 0, 0.9, Box)], null)
         {
             Tab = "CareerInfo",
-            Deck = [new ReadSupportTile(0, "0000000000000001", 2, "Lv 40", false, 0.9) { Signature = Signature(i => i * 5 + 3) }],
+            Deck = [new ReadSupportTile(0, "0000000000000001", 2, "Lv 40", false, 0.9) { Signature = Tiles()[30001].Signature }],
             Races = new("12", 0.9, Box),
             Wins = new("5", 0.9),
         };
@@ -88,7 +76,7 @@ public class ScreenshotImportTests
         Assert.Equal(new VeteranStats(600, 500, 700, 300, 45), record.Stats);
         Assert.Equal(("A", "B", ""), (record.Build.Turf, record.Build.Mile, record.Build.Dirt));
         Assert.Equal([200011], record.SkillIds);
-        Assert.Equal(new VeteranDeckCard(30028, 2, false), record.Deck[0]);
+        Assert.Equal(new VeteranDeckCard(30001, 2, false), record.Deck[0]);
         Assert.Equal(new VeteranRaceRecord(12, 5, 0), record.Record);
         Assert.Equal((new LegacySpark("Speed", 3), new LegacySpark("Turf", 2)), (record.Sparks.Blue, record.Sparks.Pink));
         Assert.Equal([new LegacyWhiteSpark(301, 1)], record.Sparks.Whites);
