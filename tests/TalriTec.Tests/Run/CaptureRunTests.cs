@@ -56,7 +56,7 @@ public sealed class CaptureRunTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task OneUmaCapturesTheOpenVeteranOfTheGameTheSettingNames()
+    public async Task OneUmaCapturesTheOpenVeteranOfTheGameTheSettingNamesAndNeedsItsModal()
     {
         var config = new CaptureConfig { OutputDirectory = root };
         var progress = new Progress<CaptureProgress>();
@@ -68,7 +68,10 @@ public sealed class CaptureRunTests : IAsyncLifetime
         var outcome = await CaptureRun.RunAsync(config, false, Library, progress, null, default);
 
         Environment.SetEnvironmentVariable(GameWindows.Setting, null);
+        game.ModalOpen = false;
+        var closed = await Assert.ThrowsAsync<InvalidOperationException>(() => WalkAsync(config));
         Assert.StartsWith("No game window: ", missing.Message);
+        Assert.StartsWith("No veteran details on screen: ", closed.Message);
         Assert.Equal((0, "1 captured, 0 skipped, 0 below the rating floor; captured the open uma."), (outcome.ExitCode, outcome.Summary));
         Assert.Equal(["Gale Sonata"], Names);
     }
