@@ -344,7 +344,7 @@ public sealed class CaptureAppTests : IDisposable
     [
         Reading("Gale Sonata", "[Wind Over Meadows]", "12000", "CareerInfo") with
         {
-            Deck = [new ReadSupportTile(0, "3c7e1f0f8ec3e1f0", 2, "Lv 45", false, 0.9, Box)],
+            Deck = [new ReadSupportTile(0, "444b536145534344", 2, "Lv 45", false, 0.9, Box)],
             Races = Value("20"),
             Wins = Value("8"),
         },
