@@ -84,7 +84,10 @@ public sealed class CaptureAppTests : IDisposable
     [Fact]
     public Task UmaTabShowsTheStoredRecord() => Ui(async () =>
     {
-        await SeedAsync(Gale());
+        await SeedAsync((records, career) => records.UpdateAsync(records.Find(career.VeteranId)! with
+        {
+            Deck = [new VeteranDeckCard(30001, 2, false), new VeteranDeckCard(30002, 4, true)],
+        }), Gale());
         var window = await LibraryAsync();
         Click(Buttons(window.Library.CareerList, "View")[0]);
         var details = window.Details;
@@ -95,6 +98,7 @@ public sealed class CaptureAppTests : IDisposable
         Assert.Contains("Race record", career);
         Assert.Contains("20", career);
         Assert.Contains("[Tailwind Promise]", career);
+        Assert.Contains("Ember Crown, borrowed", career);
         Assert.Contains("Empty", career);
         Assert.Contains("Straightaway Adept", Texts(details.SkillBody));
         Assert.Contains("Speed", Texts(details.SparkBody));
@@ -299,14 +303,17 @@ public sealed class CaptureAppTests : IDisposable
     }
 
     /// <summary>Stores careers through the library's add path, each in its own folder, the first captured first.</summary>
-    private async Task SeedAsync(params ScreenshotReading[][] careers)
+    private Task SeedAsync(params ScreenshotReading[][] careers) => SeedAsync(null, careers);
+
+    private async Task SeedAsync(Func<VeteranState, CapturedCareer, Task>? edit, params ScreenshotReading[][] careers)
     {
         await using var services = CaptureServices.Build(new CaptureConfig { OutputDirectory = root });
         var library = services.GetRequiredService<CaptureLibrary>();
         await library.LoadAsync();
         for (var index = 0; index < careers.Length; index++)
         {
-            await AddAsync(library, index, careers[index]);
+            var career = await AddAsync(library, index, careers[index]);
+            await (edit?.Invoke(library.Records, career) ?? Task.CompletedTask);
             await Task.Delay(5);
         }
     }
@@ -344,7 +351,6 @@ public sealed class CaptureAppTests : IDisposable
     [
         Reading("Gale Sonata", "[Wind Over Meadows]", "12000", "CareerInfo") with
         {
-            Deck = [new ReadSupportTile(0, "3c7e1f0f8ec3e1f0", 2, "Lv 45", false, 0.9, Box)],
             Races = Value("20"),
             Wins = Value("8"),
         },
