@@ -14,7 +14,7 @@ public sealed class FileVeteranStorage(string path) : IVeteranStorage
     public Task SaveAllAsync(IReadOnlyList<Veteran> umas)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
-        File.WriteAllText(path, JsonSerializer.Serialize(umas.ToList(), UmaJson.Options));
+        File.WriteAllText(path, JsonSerializer.Serialize(umas, UmaJson.Options));
         return Task.CompletedTask;
     }
 }

@@ -59,7 +59,11 @@ public sealed class VeteranState : IAsyncDisposable
     /// </summary>
     public IReadOnlyList<Veteran> Umas => umas;
 
-    public Veteran? Find(string id) => umas.FirstOrDefault(uma => uma.Id == id);
+    // Reads and changes take the list's lock: the capture app changes records on the thread pool while its views read them.
+    public Veteran? Find(string id)
+    {
+        lock (umas) return umas.FirstOrDefault(uma => uma.Id == id);
+    }
 
     /// <summary>
     ///     The legacy uma matching this exact build configuration — its card, its white-spark
@@ -74,7 +78,7 @@ public sealed class VeteranState : IAsyncDisposable
             return null;
         }
 
-        return umas.FirstOrDefault(uma => uma.CardId == cardId && SameSparks(uma.Sparks, sparks));
+        lock (umas) return umas.FirstOrDefault(uma => uma.CardId == cardId && SameSparks(uma.Sparks, sparks));
     }
 
     private static bool SameSparks(LegacySparks left, LegacySparks right) =>
@@ -113,8 +117,11 @@ public sealed class VeteranState : IAsyncDisposable
             return;
         }
 
-        umas.Clear();
-        umas.AddRange(stored);
+        lock (umas)
+        {
+            umas.Clear();
+            umas.AddRange(stored);
+        }
         loaded = true;
         Changed?.Invoke();
     }
@@ -139,7 +146,7 @@ public sealed class VeteranState : IAsyncDisposable
             EmptyParents(),
             DateTimeOffset.UtcNow,
             VeteranOrigin.Manual);
-        umas.Insert(0, created);
+        lock (umas) umas.Insert(0, created);
         MarkChanged();
         await Task.CompletedTask;
         return created.Id;
@@ -172,7 +179,7 @@ public sealed class VeteranState : IAsyncDisposable
         {
             Sparks = sparks,
         };
-        umas.Insert(0, created);
+        lock (umas) umas.Insert(0, created);
         MarkChanged();
         await Task.CompletedTask;
         return created.Id;
@@ -190,14 +197,17 @@ public sealed class VeteranState : IAsyncDisposable
         }
 
         var normalized = imported.Normalized() with { ChangedAt = DateTimeOffset.UtcNow };
-        var existingIndex = umas.FindIndex(uma => uma.Id == normalized.Id);
-        if (existingIndex >= 0)
+        lock (umas)
         {
-            umas[existingIndex] = normalized;
-        }
-        else
-        {
-            umas.Insert(0, normalized);
+            var existingIndex = umas.FindIndex(uma => uma.Id == normalized.Id);
+            if (existingIndex >= 0)
+            {
+                umas[existingIndex] = normalized;
+            }
+            else
+            {
+                umas.Insert(0, normalized);
+            }
         }
 
         MarkChanged();
@@ -216,7 +226,7 @@ public sealed class VeteranState : IAsyncDisposable
             return;
         }
 
-        umas[index] = edited with { ChangedAt = DateTimeOffset.UtcNow };
+        lock (umas) umas[index] = edited with { ChangedAt = DateTimeOffset.UtcNow };
         MarkChanged();
         await Task.CompletedTask;
     }
@@ -226,7 +236,9 @@ public sealed class VeteranState : IAsyncDisposable
     /// </summary>
     public async Task DeleteAsync(string id)
     {
-        if (umas.RemoveAll(uma => uma.Id == id) == 0)
+        int removed;
+        lock (umas) removed = umas.RemoveAll(uma => uma.Id == id);
+        if (removed == 0)
         {
             return;
         }
@@ -342,7 +354,9 @@ public sealed class VeteranState : IAsyncDisposable
                 return;
             }
 
-            await storage.SaveAllAsync(umas);
+            List<Veteran> snapshot;
+            lock (umas) snapshot = [.. umas];
+            await storage.SaveAllAsync(snapshot);
             writtenVersion = claimed;
         }
         finally
