@@ -50,11 +50,11 @@ public sealed class CaptureAppTests : IDisposable
         Assert.StartsWith("Rating 12000, read cleanly, ", Rows(window)[1].Detail);
         Assert.Equal(["Check", "Edit"], Rows(window).Select(row => row.Action));
 
-        library.SearchBox.Text = "gale";
+        Type(library.SearchBox, "gale");
         Assert.Equal(["Gale Sonata"], Rows(window).Select(row => row.Name));
         library.SelectAllBox.IsChecked = true;
         Assert.Equal("1 selected", library.SelectionText.Text);
-        library.SearchBox.Text = "";
+        Type(library.SearchBox, "");
         Assert.True(Rows(window)[1].IsPicked);
         Assert.False(library.SelectAllBox.IsChecked);
         library.SelectAllBox.IsChecked = true;
@@ -141,13 +141,13 @@ public sealed class CaptureAppTests : IDisposable
         Assert.Contains(Visuals<Avalonia.Controls.Image>(review.IssueList), image => image.Source is not null);
 
         var rating = Card(review, "Rating");
-        Visuals<TextBox>(rating)[0].Text = "4321";
+        Type(Visuals<TextBox>(rating)[0], "4321");
         Click(Buttons(rating, "Set")[0]);
         Assert.StartsWith("0 to check, 1 not read. Rating 4321.", review.CountsText.Text);
 
         var skill = Card(review, "Skill");
         var search = Visuals<TextBox>(skill)[0];
-        search.Text = "corner";
+        Type(search, "corner");
         Click(Buttons(skill, "Corner Recovery")[0]);
         Assert.Equal("Nothing left to check. Rating 4321.", review.CountsText.Text);
 
@@ -196,7 +196,7 @@ public sealed class CaptureAppTests : IDisposable
         await Until(() => window.Library.SelectionText.Text == "Read 2 careers again");
         // The seeded frames are blank, so reading them again finds no details screen on any.
         Assert.Equal("2 captured, 2 to check", window.Library.SummaryText.Text);
-        Assert.All(Rows(window), row => Assert.Equal("Uma not identified", row.Name));
+        Assert.All(Rows(window), row => Assert.StartsWith("Rating 0, 0 to check, 2 not read, ", row.Detail));
         window.Close();
     });
 
@@ -206,7 +206,7 @@ public sealed class CaptureAppTests : IDisposable
         await SeedAsync(Gale(), Ember());
         var window = await LibraryAsync();
         var library = window.Library;
-        library.SearchBox.Text = "ember";
+        Type(library.SearchBox, "ember");
         library.SelectAllBox.IsChecked = true;
         Click(library.DeleteButton);
         Assert.Equal("Delete 1 and their screenshots", library.DeleteButton.Content);
@@ -282,7 +282,9 @@ public sealed class CaptureAppTests : IDisposable
         window.Close();
     });
 
-    private static Task Ui(Func<Task> test) => HeadlessApp.Session.Dispatch(test, CancellationToken.None);
+    // Through the overload for a task with a result, which runs the dispatcher until the test's task ends.
+    private static Task<bool> Ui(Func<Task> test) =>
+        HeadlessApp.Session.Dispatch(async () => { await test(); return true; }, CancellationToken.None);
 
     private async Task<MainWindow> OpenAsync(CaptureConfig config)
     {
@@ -395,8 +397,11 @@ public sealed class CaptureAppTests : IDisposable
         Assert.True(done());
     }
 
-    private static List<TalriTec.Capture.App.Views.LibraryRow> Rows(MainWindow window) =>
-        [.. window.Library.CareerList.ItemsSource!.Cast<TalriTec.Capture.App.Views.LibraryRow>()];
+    private static List<TalriTec.Capture.App.Views.LibraryRow> Rows(MainWindow window)
+    {
+        Dispatcher.UIThread.RunJobs();
+        return [.. window.Library.CareerList.ItemsSource!.Cast<TalriTec.Capture.App.Views.LibraryRow>()];
+    }
 
     /// <summary>The issue card in the review's list whose heading starts with this label.</summary>
     private static Control Card(TalriTec.Capture.App.Views.ReviewView review, string label) =>
@@ -405,6 +410,7 @@ public sealed class CaptureAppTests : IDisposable
 
     private static List<T> Visuals<T>(Visual root)
     {
+        Dispatcher.UIThread.RunJobs();
         (TopLevel.GetTopLevel(root) as Window)?.UpdateLayout();
         return [.. root.GetVisualDescendants().OfType<T>()];
     }
@@ -415,6 +421,12 @@ public sealed class CaptureAppTests : IDisposable
             || (button.Content as Panel)?.Children.OfType<TextBlock>().Any(text => text.Text == label) == true)];
 
     private static string Texts(Visual root) => string.Join("|", Visuals<TextBlock>(root).Select(text => text.Text));
+
+    private static void Type(TextBox box, string text)
+    {
+        box.Text = text;
+        Dispatcher.UIThread.RunJobs();
+    }
 
     private static void Click(Button button) => button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
