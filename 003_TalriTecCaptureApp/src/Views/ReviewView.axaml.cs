@@ -168,7 +168,7 @@ public partial class ReviewView : UserControl
         panel.Children.Add(new TextBlock
         {
             Classes = { "title" },
-            Text = issue.Quality == MatchQuality.None ? issue.Label + " (not read)" : issue.Label
+            Text = issue.Quality == MatchQuality.Missing ? issue.Label + " (not read)" : issue.Label
         });
 
         string heard = issue.ReadText.Length > 0 ? "read \"" + issue.ReadText + "\"" : "nothing read";

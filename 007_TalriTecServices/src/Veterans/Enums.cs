@@ -8,8 +8,6 @@ public enum MatchQuality
     Missing,
     Plausible,
     Confident,
-    /// <summary>The capture app's name for Missing: nothing was read.</summary>
-    None = Missing,
 }
 
 public enum ReviewIconKind
