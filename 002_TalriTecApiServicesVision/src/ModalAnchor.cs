@@ -70,7 +70,8 @@ public sealed record ModalAnchor(int Left, int Top, double Scale, bool Clipped)
         return (bestStart, best);
     }
 
-    private static bool IsHeader(Rgba32 pixel)
+    /// <summary>Whether a pixel has the header green, which also fills the open tab.</summary>
+    internal static bool IsHeader(Rgba32 pixel)
     {
         var hsv = Hsv.Of(pixel);
         return hsv.Saturation >= 0.5 && hsv.Value >= 0.5 && hsv.HueDistance(86) <= 12;

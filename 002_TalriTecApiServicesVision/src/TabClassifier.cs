@@ -28,8 +28,7 @@ public static class TabClassifier
                 {
                     if (modal.At(x, y) is not { } pixel) continue;
                     samples++;
-                    var hsv = Hsv.Of(pixel);
-                    if (hsv.Saturation >= 0.5 && hsv.Value >= 0.5 && hsv.HueDistance(86) <= 12) green++;
+                    if (ModalAnchor.IsHeader(pixel)) green++;
                 }
             }
             if (samples > 0 && green > samples * 0.8) open.Add(Names[index]);
