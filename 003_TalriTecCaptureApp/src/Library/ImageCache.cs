@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using TalriTec.Common;
+using TalriTec.Data.Support;
 using TalriTec.Services;
 using TalriTec.Services.Veterans;
 
@@ -18,6 +19,7 @@ public sealed class ImageCache(string directory) : IDisposable
 
     // Site-relative, so they resolve against the site's address.
     private static readonly ImageProvider Urls = new(new ApiOptions());
+    private static readonly DataPaths Shipped = new();
 
     private readonly HttpClient http = new() { BaseAddress = Site(), Timeout = TimeSpan.FromSeconds(15) };
     private readonly CancellationTokenSource closing = new();
@@ -52,12 +54,17 @@ public sealed class ImageCache(string directory) : IDisposable
     private async Task<string?> LocateAsync(string sitePath)
     {
         var shipped = sitePath.StartsWith(ImagesApi)
-            ? Path.Combine(AppContext.BaseDirectory, "Images", sitePath[ImagesApi.Length..])
+            ? Path.Combine(Shipped.ImagesDirectory, sitePath[ImagesApi.Length..])
             : "";
         var kept = Path.Combine(directory, sitePath);
-        if (File.Exists(shipped) || File.Exists(kept))
+        if (File.Exists(shipped))
         {
-            return File.Exists(shipped) ? shipped : kept;
+            return shipped;
+        }
+
+        if (File.Exists(kept))
+        {
+            return kept;
         }
 
         try
