@@ -20,11 +20,15 @@ public static class DeckCodec
             + (slot.Flex == DeckSlotFlex.OfType && slot.FlexType is { } type ? "t" + (int)type : "")
             + string.Join(".", slot.Options.Select(option => $"{option.SupportId}x{option.LimitBreak}"))));
 
-    /// <summary>Unreadable options are skipped; a blank code gives no slots.</summary>
+    /// <summary>
+    /// Every part is a slot in its position, an empty part an empty slot; unreadable options are
+    /// skipped. A blank code gives no slots.
+    /// </summary>
     public static DecodedDeck Decode(string? code)
     {
         var slots = new List<DeckSlotEntry>();
-        foreach (var token in (code ?? "").Trim().Split('-', StringSplitOptions.RemoveEmptyEntries))
+        if (string.IsNullOrWhiteSpace(code)) return new DecodedDeck(slots);
+        foreach (var token in code.Trim().Split('-'))
         {
             var rest = token;
             var borrow = rest.StartsWith('b');

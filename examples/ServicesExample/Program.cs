@@ -1,4 +1,5 @@
-// Registers the game data (the sample JSON set) and the services, then prints a few results.
+// Registers the game data (the sample JSON set, or a database named by environment variables) and
+// the services, then prints a few results.
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using TalriTec.Abstractions;
@@ -10,7 +11,8 @@ using TalriTec.Services.Track;
 using TalriTec.Services.Training;
 
 var configuration = new ConfigurationBuilder().AddInMemoryCollection(
-    [KeyValuePair.Create("GameData:Source", (string?)"Json"), KeyValuePair.Create("Api:BaseUrl", (string?)"http://localhost:5080")]).Build();
+    [KeyValuePair.Create("GameData:Source", (string?)"Json"), KeyValuePair.Create("Api:BaseUrl", (string?)"http://localhost:5080")])
+    .AddEnvironmentVariables().Build();
 var services = new ServiceCollection().AddLogging().AddUmaData(configuration).AddUmaServices(configuration).BuildServiceProvider();
 var data = services.GetRequiredService<IUmaDataClient>();
 var supports = await data.GetSupportsFullAsync();
@@ -25,10 +27,11 @@ foreach (var type in breakdown.PerType)
 var deckCode = DeckCodec.Encode(deck.CurrentEntries());
 Console.WriteLine($"Deck code {deckCode}, share image {services.GetRequiredService<IImageProvider>().DeckShareImageUrl(deckCode)}");
 
-// A race plan share code and its decoding.
-var code = RacePlanCodec.Encode("Spring plan", [(5, 10), (7, 35)], trackblazer: true);
+// A race plan of the sample races, its share code and its decoding.
+var races = await data.GetRacesAsync();
+var code = RacePlanCodec.Encode("Spring plan", races.Select((race, i) => (race.Id, 10 + 12 * i)), trackblazer: true);
 var plan = RacePlanCodec.Decode(code);
-Console.WriteLine($"Race plan {code} -> \"{plan.Name}\": {string.Join(", ", plan.Selections.Select(pick => $"race {pick.RaceId} on {PlannerFormatters.TurnLabel(pick.Turn)}"))}");
+Console.WriteLine($"Race plan {code} -> \"{plan.Name}\": {string.Join(", ", plan.Selections.Select(pick => $"{races.Single(race => race.Id == pick.RaceId).Name} on {PlannerFormatters.TurnLabel(pick.Turn)}"))}");
 
 // Where a skill can fire on a sample course.
 var course = services.GetRequiredService<TrackCourseCatalog>().Resolve("10501")!;

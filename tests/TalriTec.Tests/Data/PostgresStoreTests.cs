@@ -2,10 +2,10 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Npgsql;
 using TalriTec.Abstractions;
 using TalriTec.Common;
 using TalriTec.Common.Models;
-using TalriTec.Data.Repositories;
 using TalriTec.GameData;
 
 namespace TalriTec.Tests.Data;
@@ -13,8 +13,8 @@ namespace TalriTec.Tests.Data;
 public class PostgresStoreTests
 {
     /// <summary>
-    /// Creates the game schema from the shipped schema.sql, fills it from the sample JSON through
-    /// GameDataDbContext, and asks both stores every question. Skipped when no server is configured.
+    /// Creates the game schema from the shipped schema.sql, fills it from the shipped sample-data.sql,
+    /// and asks both stores every question. Skipped when no server is configured.
     /// </summary>
     [Fact]
     public async Task DatabaseStoreGivesTheJsonStoresAnswers()
@@ -32,8 +32,13 @@ public class PostgresStoreTests
         var empty = Assert.Throws<InvalidOperationException>(() => UmaDataTestHost.Build(("ConnectionStrings:Uma", connection)));
         Assert.Contains("holds no dataset", empty.Message);
 
+        // Not ExecuteSqlRaw: it reads the braces of the JSON values as format items.
+        await using (var db = new NpgsqlConnection(connection))
+        {
+            await db.OpenAsync();
+            await new NpgsqlCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "sample-data.sql")), db).ExecuteNonQueryAsync();
+        }
         using var json = UmaDataTestHost.Build(("GameData:Source", "Json"));
-        Fill(json, connection);
 
         // UmaGameData wins over the Database:Mode key, which here names nothing usable.
         using var database = UmaDataTestHost.Build(("ConnectionStrings:UmaGameData", connection), ("ConnectionStrings:Uma", "Host=unused.invalid"));
@@ -47,28 +52,6 @@ public class PostgresStoreTests
 
     private static GameDataDbContext NewContext(string connection) =>
         new(GameDataDbContextOptions.UseGameData(new DbContextOptionsBuilder<GameDataDbContext>(), connection).Options);
-
-    private static void Fill(IServiceProvider json, string connection)
-    {
-        using var context = NewContext(connection);
-        context.AddRange(json.GetRequiredService<IReadRepository<int, UmaCharacter>>().GetAll());
-        context.AddRange(json.GetRequiredService<IReadRepository<int, UmaCharacterCard>>().GetAll());
-        context.AddRange(json.GetRequiredService<IReadRepository<int, UmaSupportCard>>().GetAll());
-        context.AddRange(json.GetRequiredService<IReadRepository<int, UmaSkill>>().GetAll());
-        context.AddRange(json.GetRequiredService<IReadRepository<long, UmaRace>>().GetAll());
-        context.AddRange(json.GetRequiredService<IReadRepository<int, UmaScenario>>().GetAll());
-        context.AddRange(json.GetRequiredService<IReadRepository<int, UmaSpark>>().GetAll());
-        (IReadRepository<long, UmaCareerEvent> Events, EventSource Source)[] events =
-        [
-            (json.GetRequiredService<IReadRepository<long, UmaCareerEvent>>(), EventSource.Career),
-            (json.GetRequiredKeyedService<IReadRepository<long, UmaCareerEvent>>("support"), EventSource.Support),
-            (json.GetRequiredKeyedService<IReadRepository<long, UmaCareerEvent>>("scenario"), EventSource.Scenario),
-        ];
-        foreach (var (rows, source) in events)
-            foreach (var row in rows.GetAll())
-                context.Add(row).Property("EventSource").CurrentValue = source;
-        context.SaveChanges();
-    }
 
     /// <summary>The client's answers as JSON, events split by source; neither store promises an order
     /// (jsonb reorders a dictionary's keys), so arrays and objects are sorted.</summary>

@@ -5,13 +5,14 @@ using TalriTec.Data;
 using TalriTec.Common.Models;
 using TalriTec.Services;
 using TalriTec.Services.Track;
+using TalriTec.Tests.Data;
 
 namespace TalriTec.Tests.Services;
 
 public class TopLevelTests
 {
     [Fact]
-    public void RacePlanCodeRoundTripsAndDropsOutOfRangeEntries()
+    public async Task RacePlanCodeRoundTripsAndDropsOutOfRangeEntries()
     {
         var code = RacePlanCodec.Encode("A", [(5, 10)], true, 101);
         Assert.Equal("BAFlAAAAAUEAKKA", code);
@@ -22,6 +23,9 @@ public class TopLevelTests
         var kept = RacePlanCodec.Decode(RacePlanCodec.Encode("B", [(9000, 1), (5, 73), (7, 72)]));
         Assert.Equal([(7L, 72)], kept.Selections);
         Assert.Empty(RacePlanCodec.Decode("!!").Selections);
+
+        var sample = (await UmaDataTestHost.JsonClient().GetRacesAsync()).Select((race, i) => (race.Id, i + 1)).ToList();
+        Assert.Equal(sample, RacePlanCodec.Decode(RacePlanCodec.Encode("Sample", sample)).Selections);
     }
 
     [Fact]
@@ -44,10 +48,16 @@ public class TopLevelTests
         {
             new DeckSlotEntry([new DeckCardEntry(30028, 4), new DeckCardEntry(20003, 3)], false, DeckSlotFlex.None, null),
             new DeckSlotEntry([], true, DeckSlotFlex.OfType, SupportCardType.Power),
+            DeckSlotEntry.Empty,
+            DeckSlotEntry.FromCard(new DeckCardEntry(30001, 2)),
+            DeckSlotEntry.Empty,
         };
         var decoded = DeckCodec.Decode(DeckCodec.Encode(slots)).Slots;
         Assert.Equal(slots[0].Options, decoded[0].Options);
         Assert.Equal((true, DeckSlotFlex.OfType, SupportCardType.Power), (decoded[1].IsBorrow, decoded[1].Flex, decoded[1].FlexType));
+        Assert.Equal([0, 1, 0], decoded.Skip(2).Select(slot => slot.Options.Count));
+        Assert.Equal(slots[3].Options, decoded[3].Options);
+        Assert.Empty(DeckCodec.Decode(" ").Slots);
     }
 
     [Fact]
