@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using TalriTec.Common;
 
 namespace TalriTec.Capture.Library;
@@ -23,7 +24,8 @@ public sealed class CaptureConfig
     public bool ConfirmEachCareer { get; set; }
     public bool StopOnKnownCareer { get; set; }
 
-    /// <summary>The output folder as a full path.</summary>
+    /// <summary>The output folder as a full path; not a setting, so not written.</summary>
+    [JsonIgnore]
     public string OutputPath => Path.GetFullPath(OutputDirectory.Length > 0 ? OutputDirectory : ".", AppContext.BaseDirectory);
 
     /// <summary>The settings in the file, or the defaults when there is none.</summary>

@@ -81,7 +81,9 @@ public sealed class CaptureLibrary(string root, VeteranState records, CareerReso
             }
 
             var review = resolver.Resolve(readings);
+            var replaced = Records.Find(id);
             await StoreAsync(Fresh(id), review);
+            await DropUnusedLineageAsync(replaced);
             var career = new CapturedCareer(id, key, folder, DateTimeOffset.UtcNow, review.CheckCount, review.UnreadCount);
             Save([.. captured.Where(other => other.VeteranId != id), career]);
             return career;
@@ -156,13 +158,7 @@ public sealed class CaptureLibrary(string root, VeteranState records, CareerReso
             Save([.. captured.Where(other => other.VeteranId != career.VeteranId)]);
             var record = Records.Find(career.VeteranId);
             await Records.DeleteAsync(career.VeteranId);
-            foreach (var parent in record?.ParentIds ?? [])
-            {
-                if (Records.Find(parent) is { Origin: VeteranOrigin.Lineage } && Lineage.ReferrerCount(parent, Records.Umas) == 0)
-                {
-                    await Records.DeleteAsync(parent);
-                }
-            }
+            await DropUnusedLineageAsync(record);
 
             if (deleteShots)
             {
@@ -235,6 +231,18 @@ public sealed class CaptureLibrary(string root, VeteranState records, CareerReso
         catch (Exception error) when (error is IOException or UnknownImageFormatException or InvalidImageContentException)
         {
             return null;
+        }
+    }
+
+    /// <summary>Deletes the lineage records that a record gone or replaced named and no record names now.</summary>
+    private async Task DropUnusedLineageAsync(Veteran? record)
+    {
+        foreach (var parent in record?.ParentIds ?? [])
+        {
+            if (Records.Find(parent) is { Origin: VeteranOrigin.Lineage } && Lineage.ReferrerCount(parent, Records.Umas) == 0)
+            {
+                await Records.DeleteAsync(parent);
+            }
         }
     }
 

@@ -69,9 +69,22 @@ public static class CaptureRun
                     var folder = Path.Combine(config.OutputPath,
                         $"{DateTime.Now:yyyyMMdd-HHmmss}-{string.Concat(key.Name.Split(Path.GetInvalidFileNameChars()))}-{key.Rating}");
                     progress.Report(new CaptureProgress("Capture", $"Capturing {name}.", captured));
-                    var shots = await CaptureAsync(game, library, folder, info, reading, token);
-                    progress.Report(new CaptureProgress("Store", $"Storing {name} ({shots.Count} shots).", captured));
-                    var career = await library.AddAsync(folder, new CareerManifest(ScreenshotContract.Version, shots), token);
+                    var created = !Directory.Exists(folder);
+                    List<CareerManifestShot> shots;
+                    CapturedCareer career;
+                    try
+                    {
+                        shots = await CaptureAsync(game, library, folder, info, reading, token);
+                        progress.Report(new CaptureProgress("Store", $"Storing {name} ({shots.Count} shots).", captured));
+                        career = await library.AddAsync(folder, new CareerManifest(ScreenshotContract.Version, shots), token);
+                    }
+                    catch when (created && Directory.Exists(folder))
+                    {
+                        // A capture that stops before it is stored leaves no folder behind.
+                        Directory.Delete(folder, recursive: true);
+                        throw;
+                    }
+
                     captured++;
                     progress.Report(new CaptureProgress("Stored", $"Stored {name}.", captured));
                     var decision = gate is null ? CareerDecision.Continue

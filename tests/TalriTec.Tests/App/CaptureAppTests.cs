@@ -247,11 +247,14 @@ public sealed class CaptureAppTests : IDisposable
         await using var services = CaptureServices.Build(new CaptureConfig { OutputDirectory = root });
         var library = services.GetRequiredService<CaptureLibrary>();
         await library.LoadAsync();
-        var first = await AddAsync(library, 0, Ember());
-        var again = await AddAsync(library, 1, Ember());
+        var first = await AddAsync(library, 0, Gale());
+        var again = await AddAsync(library, 1, Gale());
         Assert.Equal(first.VeteranId, Assert.Single(library.Captured).VeteranId);
         Assert.Same(again, library.Find(first.Key));
         Assert.False(Directory.Exists(Path.Combine(root, "career-0")));
+        // The parent, of no known card, is filed anew; the replaced record's lineage record goes.
+        var lineage = Assert.Single(library.Records.Umas, uma => uma.Origin == VeteranOrigin.Lineage);
+        Assert.Equal(lineage.Id, library.Records.Find(first.VeteranId)!.ParentIds[0]);
     }
 
     [Fact]
@@ -279,6 +282,7 @@ public sealed class CaptureAppTests : IDisposable
         var saved = CaptureConfig.Load(ConfigPath);
         Assert.Equal(("7", "Light", 5, (int?)null), (saved.AbortKey, saved.Theme, saved.MaxCareers, saved.MinRating));
         Assert.Equal(0x37, CaptureConfig.VirtualKey(saved.AbortKey));
+        Assert.DoesNotContain("outputPath", File.ReadAllText(ConfigPath));
         window.Close();
     });
 

@@ -26,10 +26,11 @@ public sealed class CaptureRunTests : IAsyncLifetime
         Directory.Delete(root, true);
     }
 
-    private Task<CaptureRun.Outcome> WalkAsync(CaptureConfig config, ICareerGate? gate = null, CancellationToken token = default)
+    private Task<CaptureRun.Outcome> WalkAsync(CaptureConfig config, ICareerGate? gate = null, CancellationToken token = default,
+        IProgress<CaptureProgress>? progress = null)
     {
         config.OutputDirectory = root;
-        return CaptureRun.RunAsync(config, true, Library, new Progress<CaptureProgress>(), gate,
+        return CaptureRun.RunAsync(config, true, Library, progress ?? new Progress<CaptureProgress>(), gate,
             new StandInGameWindow(game), token);
     }
 
@@ -116,6 +117,15 @@ public sealed class CaptureRunTests : IAsyncLifetime
     [Fact]
     public async Task AbortAndTheAbortKeyStopAWalk()
     {
+        // Stopped between its frames and its storing, a capture takes its folder away.
+        using var midway = new CancellationTokenSource();
+        var inCapture = await WalkAsync(new CaptureConfig(), null, midway.Token, new Reports(report =>
+        {
+            if (report.Stage == "Store") midway.Cancel();
+        }));
+        Assert.Equal(1, inCapture.ExitCode);
+        Assert.Empty(Directory.GetDirectories(root));
+
         using var abort = new CancellationTokenSource();
         var aborted = await WalkAsync(new CaptureConfig { ConfirmEachCareer = true }, new Gate(async (_, token) =>
         {
@@ -129,6 +139,11 @@ public sealed class CaptureRunTests : IAsyncLifetime
         Assert.Equal(new CaptureRun.Outcome(1, "Aborted: 1 captured, 0 skipped, 0 below the rating floor; the run was aborted."), aborted);
         Assert.Equal(new CaptureRun.Outcome(1, "Aborted: 0 captured, 0 skipped, 0 below the rating floor; the run was aborted."), keyed);
         Assert.Equal(["Gale Sonata"], Names);
+    }
+
+    private sealed class Reports(Action<CaptureProgress> report) : IProgress<CaptureProgress>
+    {
+        public void Report(CaptureProgress value) => report(value);
     }
 
     private sealed class Gate(Func<CareerSummary, CancellationToken, Task<CareerDecision>> decide) : ICareerGate
