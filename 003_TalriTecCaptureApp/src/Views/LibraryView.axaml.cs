@@ -80,14 +80,15 @@ public partial class LibraryView : UserControl
         var library = context!.Library;
 
         picked.IntersectWith(library.Captured.Select(career => career.VeteranId));
+        // Rebound so the rows under them are remade with the filter applied; let go of before the
+        // rows change, as the list cannot see a change made under it.
+        CareerList.ItemsSource = null;
         rows.Clear();
         rows.AddRange(library.Captured
             .Where(career => query.Length == 0 || UmaName(career).Contains(query, StringComparison.OrdinalIgnoreCase))
             .OrderByDescending(career => career.CapturedAt)
             .Select(Row));
 
-        // Rebound so the rows under them are remade with the filter applied.
-        CareerList.ItemsSource = null;
         CareerList.ItemsSource = rows;
 
         EmptyText.IsVisible = rows.Count == 0;

@@ -213,6 +213,7 @@ public sealed class CaptureAppTests : IDisposable
         Assert.Equal("2 captured, 1 to check", library.SummaryText.Text);
         Click(library.DeleteButton);
         await Until(() => library.SummaryText.Text == "1 captured, 0 to check");
+        Assert.DoesNotContain(Visuals<ListBoxItem>(library.CareerList), item => item.IsVisible);
         Assert.False(Directory.Exists(Path.Combine(root, "career-1")));
         Assert.True(Directory.Exists(Path.Combine(root, "career-0")));
         var (_, records) = await StoredAsync();
@@ -343,9 +344,10 @@ public sealed class CaptureAppTests : IDisposable
         return await library.AddAsync(folder, new CareerManifest(ScreenshotContract.Version, manifest), default);
     }
 
+    /// <summary>What a new start of the program finds, once the records are written (400 ms after the last change, later on a cold start).</summary>
     private async Task<(IReadOnlyList<CapturedCareer>, IReadOnlyList<Veteran>)> StoredAsync()
     {
-        await Task.Delay(600);
+        await Task.Delay(1500);
         await using var services = CaptureServices.Build(new CaptureConfig { OutputDirectory = root });
         var library = services.GetRequiredService<CaptureLibrary>();
         await library.LoadAsync();
