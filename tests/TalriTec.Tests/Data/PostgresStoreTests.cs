@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using TalriTec.Abstractions;
 using TalriTec.Common;
-using TalriTec.Common.Models;
 using TalriTec.GameData;
 
 namespace TalriTec.Tests.Data;
