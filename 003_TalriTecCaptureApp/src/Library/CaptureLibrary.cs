@@ -24,6 +24,9 @@ public sealed class CaptureLibrary(string root, VeteranState records, CareerReso
 
     public VeteranState Records { get; } = records;
 
+    /// <summary>The output folder the library was opened in, where its careers' folders go.</summary>
+    public string Root => root;
+
     public IReadOnlyList<CapturedCareer> Captured => captured;
 
     /// <summary>Loads the game data, the records and the career index.</summary>

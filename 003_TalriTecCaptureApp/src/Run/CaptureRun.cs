@@ -66,7 +66,7 @@ public static class CaptureRun
                 }
                 else
                 {
-                    var folder = Path.Combine(config.OutputPath,
+                    var folder = Path.Combine(library.Root,
                         $"{DateTime.Now:yyyyMMdd-HHmmss}-{string.Concat(key.Name.Split(Path.GetInvalidFileNameChars()))}-{key.Rating}");
                     progress.Report(new CaptureProgress("Capture", $"Capturing {name}.", captured));
                     var created = !Directory.Exists(folder);

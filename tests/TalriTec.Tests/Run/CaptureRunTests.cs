@@ -59,7 +59,8 @@ public sealed class CaptureRunTests : IAsyncLifetime
     [Fact]
     public async Task OneUmaCapturesTheOpenVeteranOfTheGameTheSettingNamesAndNeedsItsModal()
     {
-        var config = new CaptureConfig { OutputDirectory = root };
+        // The output folder changed after the library was opened: the career still goes beside its list.
+        var config = new CaptureConfig { OutputDirectory = Path.Combine(root, "mycaps") };
         var progress = new Progress<CaptureProgress>();
         Environment.SetEnvironmentVariable(GameWindows.Setting, null);
         var missing = await Assert.ThrowsAsync<InvalidOperationException>(() =>
@@ -75,6 +76,7 @@ public sealed class CaptureRunTests : IAsyncLifetime
         Assert.StartsWith("No veteran details on screen: ", closed.Message);
         Assert.Equal((0, "1 captured, 0 skipped, 0 below the rating floor; captured the open uma."), (outcome.ExitCode, outcome.Summary));
         Assert.Equal(["Gale Sonata"], Names);
+        Assert.Equal([Library.Captured[0].Folder], Directory.GetDirectories(root).Select(Path.GetFileName));
     }
 
     [Fact]
