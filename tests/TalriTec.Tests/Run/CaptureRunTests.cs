@@ -27,12 +27,8 @@ public sealed class CaptureRunTests : IAsyncLifetime
     }
 
     private Task<CaptureRun.Outcome> WalkAsync(CaptureConfig config, ICareerGate? gate = null, CancellationToken token = default,
-        IProgress<CaptureProgress>? progress = null)
-    {
-        config.OutputDirectory = root;
-        return CaptureRun.RunAsync(config, true, Library, progress ?? new Progress<CaptureProgress>(), gate,
-            new StandInGameWindow(game), token);
-    }
+        IProgress<CaptureProgress>? progress = null) =>
+        CaptureRun.RunAsync(config, true, Library, progress ?? new Progress<CaptureProgress>(), gate, new StandInGameWindow(game), token);
 
     private string[] Names => [.. Library.Captured.Select(career => career.Key.Name)];
 
