@@ -7,6 +7,7 @@ namespace TalriTec.Capture.App;
 public sealed class CaptureContext : IAsyncDisposable
 {
     private readonly string configPath;
+    private readonly Lock gate = new();
     private ServiceProvider? services;
     private Task<LoadOutcome>? warmup;
 
@@ -52,5 +53,11 @@ public sealed class CaptureContext : IAsyncDisposable
         }
     }
 
-    private ServiceProvider Services() => services ??= CaptureServices.Build(Config);
+    private ServiceProvider Services()
+    {
+        lock (gate)
+        {
+            return services ??= CaptureServices.Build(Config);
+        }
+    }
 }

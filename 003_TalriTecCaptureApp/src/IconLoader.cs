@@ -20,7 +20,7 @@ public sealed class IconLoader(CaptureImageCache cache)
     public Task<Bitmap?> LoadAsync(ReviewIcon icon) => LoadAsync(Key(icon), Width, token => cache.PathAsync(icon, token));
 
     /// <summary>An icon shipped with the application.</summary>
-    public Task<Bitmap?> LoadAssetAsync(string path, int width = Width) => LoadAsync(path, width, token => cache.AssetAsync(path, token));
+    public Task<Bitmap?> LoadAssetAsync(string path, int width = Width) => LoadAsync($"{path}@{width}", width, token => cache.AssetAsync(path, token));
 
     private static string Key(ReviewIcon icon) => $"{icon.Kind}-{icon.Id}";
 
@@ -31,19 +31,37 @@ public sealed class IconLoader(CaptureImageCache cache)
             return Task.FromResult<Bitmap?>(bitmap);
         }
 
-        return pending.TryGetValue(key, out var task) ? task : pending[key] = FetchAsync(key, width, locate);
+        if (pending.TryGetValue(key, out var task))
+        {
+            return task;
+        }
+
+        // A fetch that ended at once has already left pending; only one still running is kept.
+        task = FetchAsync(key, width, locate);
+        if (!task.IsCompleted)
+        {
+            pending[key] = task;
+        }
+
+        return task;
     }
 
     private async Task<Bitmap?> FetchAsync(string key, int width, Func<CancellationToken, Task<string?>> locate)
     {
-        var bitmap = await Decode(width, locate);
-        if (bitmap is not null)
+        try
         {
-            loaded[key] = bitmap;
-        }
+            var bitmap = await Decode(width, locate);
+            if (bitmap is not null)
+            {
+                loaded[key] = bitmap;
+            }
 
-        pending.Remove(key);
-        return bitmap;
+            return bitmap;
+        }
+        finally
+        {
+            pending.Remove(key);
+        }
     }
 
     private static async Task<Bitmap?> Decode(int width, Func<CancellationToken, Task<string?>> locate)

@@ -20,6 +20,7 @@ public partial class ReviewView : UserControl
 
     private CaptureContext context;
     private int position;
+    private int loads;
     private bool everything;
     private CareerReview? opened;
     private readonly Dictionary<ReadSource, Bitmap?> pixels = new();
@@ -64,9 +65,10 @@ public partial class ReviewView : UserControl
         IssueList.ItemsSource = null;
         pixels.Clear();
 
+        int load = ++loads;
         CapturedCareer career = pending[position];
         Dictionary<ReadSource, Bitmap?> prepared = new();
-        opened = await Task.Run(async () =>
+        CareerReview? result = await Task.Run(async () =>
         {
             CareerReview? reviewed = await context.Library.OpenAsync(career);
 
@@ -91,6 +93,13 @@ public partial class ReviewView : UserControl
             return reviewed;
         });
 
+        // A later load has begun since; it shows its own career.
+        if (load != loads)
+        {
+            return;
+        }
+
+        opened = result;
         foreach ((ReadSource source, Bitmap? picture) in prepared)
         {
             pixels[source] = picture;

@@ -188,6 +188,22 @@ public sealed class CaptureAppTests : IDisposable
     });
 
     [Fact]
+    public Task AnIconThatCouldNotBeDecodedIsReadAgain() => Ui(async () =>
+    {
+        using var cache = new ImageCache(root);
+        var icons = new IconLoader(cache);
+        var file = Path.Combine(root, "icon.png");
+        await File.WriteAllBytesAsync(file, [1, 2, 3]);
+        Assert.Null(await icons.LoadAssetAsync("icon.png"));
+        using (var frame = new Image<Rgba32>(40, 30, new Rgba32(200, 60, 60)))
+        {
+            await frame.SaveAsPngAsync(file);
+        }
+
+        Assert.NotNull(await icons.LoadAssetAsync("icon.png"));
+    });
+
+    [Fact]
     public Task RereadReadsEveryCareerAgain() => Ui(async () =>
     {
         await SeedAsync(Gale(), Ember());
