@@ -83,8 +83,8 @@ public static class DeckAggregator
 
         // Per effect type, the smallest and largest value any single option card gives, so a split
         // slot adds a range rather than the sum of its options. With options giving 10 and 15, the
-        // slot adds min 10, max 15.
-        var optionValues = new Dictionary<int, (string Name, int Min, int Max)>();
+        // slot adds min 10, max 15; an option without the effect gives it 0.
+        var optionValues = new Dictionary<int, (string Name, int Min, int Max, int Cards)>();
 
         foreach (UmaSupportCard card in options)
         {
@@ -92,14 +92,14 @@ public static class DeckAggregator
             {
                 // The first option's name is kept for a type id.
                 optionValues[typeId] = optionValues.TryGetValue(typeId, out var existing)
-                    ? (existing.Name, Math.Min(existing.Min, value.Value), Math.Max(existing.Max, value.Value))
-                    : (value.Name, value.Value, value.Value);
+                    ? (existing.Name, Math.Min(existing.Min, value.Value), Math.Max(existing.Max, value.Value), existing.Cards + 1)
+                    : (value.Name, value.Value, value.Value, 1);
             }
         }
 
         foreach (var (typeId, value) in optionValues)
         {
-            Add(totals, typeId, value.Name, value.Min, value.Max, isSplit);
+            Add(totals, typeId, value.Name, value.Cards < options.Count ? 0 : value.Min, value.Max, isSplit);
         }
     }
 

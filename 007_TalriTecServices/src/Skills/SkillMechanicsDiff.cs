@@ -95,12 +95,12 @@ public static class SkillMechanicsDiff
             if (match is not null)
             {
                 pairedAdds.Add(match);
-                string oldHuman = SkillConditionHumanizer.Humanize(match);
-                string newHuman = SkillConditionHumanizer.Humanize(term);
+                string newHuman = SkillConditionHumanizer.Humanize(match);
+                string oldHuman = SkillConditionHumanizer.Humanize(term);
                 // A term whose humanized text is empty is left out of the result.
                 if (oldHuman.Length > 0 || newHuman.Length > 0)
                 {
-                    changes.Add(new SkillConditionChange(match, oldHuman, SkillChangeKind.Modified, term, newHuman));
+                    changes.Add(new SkillConditionChange(match, newHuman, SkillChangeKind.Modified, term, oldHuman));
                 }
             }
             else

@@ -118,8 +118,8 @@ public sealed class CompareColumnSet
         if (source < 0)
             return false;
         var moved = columns[source];
-        // Removal comes first, so dropping onto a later slot lands the card in that slot and
-        // shifts the ones between it left.
+        // Removal comes first, so a later slot's index is one past where its column now stands;
+        // the card lands in that slot and shifts the ones between it left.
         columns.RemoveAt(source);
         var destination = columns.FindIndex(column => column.ColumnId == targetColumnId);
         if (destination < 0)
@@ -128,7 +128,7 @@ public sealed class CompareColumnSet
             columns.Insert(source, moved);
             return false;
         }
-        columns.Insert(destination, moved);
+        columns.Insert(destination >= source ? destination + 1 : destination, moved);
         return true;
     }
 

@@ -194,9 +194,9 @@ public static class Lineage
             return record.Nickname;
         }
 
-        // A record with no nickname and an unknown card ID falls back to its ID, so the label is
-        // never empty unless the ID itself is.
-        return cards.GetValueOrDefault(record.CardId)?.Name ?? record.Id;
+        // A record with no nickname and an unknown or unnamed card falls back to its ID, so the
+        // label is never empty unless the ID itself is.
+        return cards.GetValueOrDefault(record.CardId)?.Name is { Length: > 0 } name ? name : record.Id;
     }
 
     private static IReadOnlyList<LineageMember> EmptyGrandparents()

@@ -198,7 +198,7 @@ public static class SparkStitcher
                     : spark.Kind != kind)
                 continue;
             var error = ScreenshotMatcher.NameErrorRate(name, spark.Name);
-            if (error < bestError) { second = bestError; bestError = error; best = spark; }
+            if (error < bestError) { second = Math.Min(second, bestError); bestError = error; best = spark; }
             else if (error < second) second = error;
         }
 

@@ -25,6 +25,13 @@ public class DeckTests
         var total = Assert.Single(Assert.Single(breakdown.PerType).Totals);
         Assert.Equal((10, 15, true), (total.Min, total.Max, total.FromSplit));
         Assert.Equal(15, Assert.Single(breakdown.Global).TypeId);
+
+        // An option without the effect leaves the slot's least at zero.
+        var lone = new DeckSlotEditor();
+        lone.PlaceCard(0, Card(3, 3, value: 10), 4);
+        lone.PlaceOnSlot(0, Card(4, 4, value: 0), 4, asOption: true);
+        total = Assert.Single(Assert.Single(DeckAggregator.Aggregate(lone.Slots, new Dictionary<int, int>()).PerType).Totals);
+        Assert.Equal((0, 10), (total.Min, total.Max));
     }
 
     [Fact]

@@ -44,4 +44,19 @@ public class TrainingTests
         var config = TrainingSimConfig.Default with { Scenario = TrainingScenario.Mant, MoodLevel = -1 };
         Assert.Equal(config, CompareSimCodec.Decode(CompareSimCodec.Encode(config)));
     }
+
+    [Fact]
+    public void CompareColumnsMoveOntoTheSlotDroppedOn()
+    {
+        var set = new CompareColumnSet();
+        foreach (var id in new[] { 1, 2, 3 })
+        {
+            set.Add(new UmaSupportCard { SupportId = id });
+        }
+
+        Assert.True(set.Reorder(0, 2));
+        Assert.Equal([2, 3, 1], set.Columns.Select(column => column.Card.SupportId));
+        Assert.True(set.Reorder(1, 2));
+        Assert.Equal([3, 2, 1], set.Columns.Select(column => column.Card.SupportId));
+    }
 }
