@@ -39,7 +39,7 @@ public record Veteran(
 		SkillIds = SkillIds ?? Array.Empty<int>(),
 		ParentIds = FullParents(ParentIds),
 		Sparks = Normalize(Sparks),
-		Origin = Enum.IsDefined(Origin) ? Origin : VeteranOrigin.Raid
+		Origin = Enum.IsDefined(Origin) ? Origin : VeteranOrigin.Career
 	};
 
 	private static LegacySparks Normalize(LegacySparks? sparks) => sparks is not null
@@ -74,7 +74,7 @@ public record Veteran(
 
 	private static IReadOnlyList<VeteranDeckCard> FullDeck(IReadOnlyList<VeteranDeckCard>? deck)
 	{
-		if (deck is not null && deck.Count == DeckSlots)
+		if (deck is not null && deck.Count == DeckSlots && deck.All(card => card is not null))
 			return deck;
 		List<VeteranDeckCard> full = new(DeckSlots);
 		for (int i = 0; i < DeckSlots; i++)

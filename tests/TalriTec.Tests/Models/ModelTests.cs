@@ -28,8 +28,12 @@ public class ModelTests
         Assert.Equal(1, normal.Sparks.Blue.Stars);
         Assert.Equal(LegacySpark.Empty, normal.Sparks.Pink);
         Assert.Equal([new LegacyWhiteSpark(5, 1)], normal.Sparks.Whites);
-        Assert.Equal(VeteranOrigin.Raid, normal.Origin);
+        Assert.Equal(VeteranOrigin.Career, normal.Origin);
         Assert.False(normal.IsIncomplete);
+
+        // A full deck holding a gap is filled too, so nothing reads a missing card.
+        var gapped = (veteran with { Deck = [null!, .. Enumerable.Repeat(new VeteranDeckCard(0, 0, false), 5)] }).Normalized();
+        Assert.True(gapped.IsIncomplete);
     }
 
     [Fact]
