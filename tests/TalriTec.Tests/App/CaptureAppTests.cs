@@ -195,11 +195,7 @@ public sealed class CaptureAppTests : IDisposable
         var file = Path.Combine(root, "icon.png");
         await File.WriteAllBytesAsync(file, [1, 2, 3]);
         Assert.Null(await icons.LoadAssetAsync("icon.png"));
-        using (var frame = new Image<Rgba32>(40, 30, new Rgba32(200, 60, 60)))
-        {
-            await frame.SaveAsPngAsync(file);
-        }
-
+        await SaveFrameAsync(file);
         Assert.NotNull(await icons.LoadAssetAsync("icon.png"));
     });
 
@@ -349,15 +345,18 @@ public sealed class CaptureAppTests : IDisposable
         foreach (var shot in shots)
         {
             var file = $"{manifest.Count:00}-{shot.Tab}.png";
-            using (var frame = new Image<Rgba32>(40, 30, new Rgba32(200, 60, 60)))
-            {
-                await frame.SaveAsPngAsync(Path.Combine(folder, file));
-            }
-
+            await SaveFrameAsync(Path.Combine(folder, file));
             manifest.Add(new CareerManifestShot(file, shot.Tab, shot));
         }
 
         return await library.AddAsync(folder, new CareerManifest(ScreenshotContract.Version, manifest), default);
+    }
+
+    /// <summary>A plain frame, a PNG of one colour.</summary>
+    private static async Task SaveFrameAsync(string path)
+    {
+        using var frame = new Image<Rgba32>(40, 30, new Rgba32(200, 60, 60));
+        await frame.SaveAsPngAsync(path);
     }
 
     /// <summary>What a new start of the program finds, once the records are written (400 ms after the last change, later on a cold start).</summary>
