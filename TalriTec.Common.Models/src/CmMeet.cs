@@ -1,8 +1,6 @@
-using System;
 using System.Text.Json.Serialization;
 
 namespace TalriTec.Common.Models;
-using System.Collections.Generic;
 
 public record CmMeet(
     [property: JsonPropertyName("id")] int Id,
