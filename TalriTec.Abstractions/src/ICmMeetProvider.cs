@@ -3,7 +3,7 @@ using TalriTec.Common.Models;
 namespace TalriTec.Abstractions;
 
 /// <summary>
-/// Loads the Chinese Zodiac Year meet list.
+/// Loads the CM meet list.
 /// </summary>
 public interface ICmMeetProvider
 {

@@ -61,10 +61,10 @@ public interface IImageProvider
     /// <summary>Live song jacket URL.</summary>
     string LiveSongJacketUrl(int liveId);
 
-    /// <summary>Chinese Zodiac Year badge icon URL.</summary>
+    /// <summary>CM zodiac badge icon URL.</summary>
     string CmZodiacIconUrl(CmZodiacSign zodiac);
 
-    /// <summary>Chinese Zodiac Year event banner URL.</summary>
+    /// <summary>CM zodiac event banner URL.</summary>
     string CmZodiacBannerUrl(CmZodiacSign zodiac);
 
     /// <summary>Deck-share card image URL for a deck code.</summary>

@@ -1,5 +1,3 @@
-using TalriTec.Common.Models;
-
 namespace TalriTec.Abstractions;
 
 /// <summary>Career or Trackblazer race-plan library plus the current plan.</summary>

@@ -1,4 +1,3 @@
-using System.Text.Json;
 using TalriTec.Common.Models;
 
 namespace TalriTec.Abstractions;

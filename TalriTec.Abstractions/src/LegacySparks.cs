@@ -1,4 +1,3 @@
-using TalriTec;
 using System;
 using System.Collections.Generic;
 
@@ -13,4 +12,4 @@ public record LegacySparks(LegacySpark Blue, LegacySpark Pink)
 	public static LegacySparks Empty { get; } = new LegacySparks(LegacySpark.Empty, LegacySpark.Empty);
 	public IReadOnlyList<LegacyWhiteSpark> Whites { get; init; } = NoWhites;
 	public bool IsSet => Blue.IsSet || Pink.IsSet || Whites.Count > 0;
-};
+}

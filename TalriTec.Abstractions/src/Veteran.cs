@@ -81,4 +81,4 @@ public record Veteran(
 			full.Add(deck is not null && i < deck.Count ? deck[i] ?? new(0, 0, false) : new(0, 0, false));
 		return full;
 	}
-};
+}
