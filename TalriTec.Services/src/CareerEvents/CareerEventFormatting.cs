@@ -200,7 +200,7 @@ public static class CareerEventFormatting
     {
         if (effect.ValueText is null || !IsFigureList(effect.ValueText))
         {
-            return effect.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return effect.Value.ToString(CultureInfo.InvariantCulture);
         }
 
         // Signs are removed before splitting, so "+1/+3" gives "1 or ×3" and a three-figure list

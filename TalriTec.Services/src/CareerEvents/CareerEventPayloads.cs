@@ -25,10 +25,10 @@ public static class CareerEventPayloads
             });
 
         // An event with no choices counts as one branch rather than throwing on an empty Max.
-        var choiceCount = careerEvent.Choices.Count == 0 ? 1 : careerEvent.Choices.Max(choice => choice.Outcomes.Count);
+        var branchCount = careerEvent.Choices.Count == 0 ? 1 : careerEvent.Choices.Max(choice => choice.Outcomes.Count);
         // Zero when there are no outcomes, since Max throws on an empty sequence.
         var maxStats = outcomes.Count == 0 ? 0 : outcomes.Max(StatTotal);
-        return new CareerEventPayload(skillHints, choiceCount, maxStats);
+        return new CareerEventPayload(skillHints, branchCount, maxStats);
     }
 
     private static readonly EventEffectKind[] TrainableStats =

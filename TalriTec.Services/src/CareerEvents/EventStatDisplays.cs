@@ -3,7 +3,7 @@ using TalriTec.Common.Models;
 namespace TalriTec.Services.CareerEvents;
 
 /// <summary>
-/// Collapses the game's "All Stats" encoding — five identical <c>StatBonus</c>
+/// Collapses the game's "All Stats" encoding — five identical stat
 /// effects covering every stat at the same value — into one display row.
 /// </summary>
 public static class EventStatDisplays
@@ -20,7 +20,7 @@ public static class EventStatDisplays
         {
             if (IsStatGroup(effects, index))
             {
-                // Kind is fixed to StatSpeed because the group starts with it and every member has
+                // Kind is fixed to Speed because the group starts with it and every member has
                 // the same value.
                 groups.Add(new EventStatDisplay(true, EventEffectKind.Speed,
                     effects[index].Value, effects[index].ValueText));

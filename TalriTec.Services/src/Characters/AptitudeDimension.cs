@@ -5,4 +5,4 @@ namespace TalriTec.Services.Characters;
 public sealed record AptitudeDimension(
     string Key,
     string Label,
-    System.Func<UmaAptitudes, string> Get);
+    Func<UmaAptitudes, string> Get);

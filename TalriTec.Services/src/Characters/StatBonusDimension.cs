@@ -5,5 +5,5 @@ namespace TalriTec.Services.Characters;
 public sealed record StatBonusDimension(
     string Key,
     string Label,
-    System.Func<UmaStatBonuses, int> Get,
+    Func<UmaStatBonuses, int> Get,
     string Icon);

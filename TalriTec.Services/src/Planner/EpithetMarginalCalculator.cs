@@ -11,17 +11,17 @@ public sealed class EpithetMarginalCalculator
     /// Holds results for the last selection only; cacheKey is a private copy so later changes to
     /// the caller's set are detected.
     /// </summary>
-    private Dictionary<(long RaceId, int Motivation), int> cache = new();
-    private HashSet<(long RaceId, int Motivation)> cacheKey = new();
+    private Dictionary<(long RaceId, int Turn), int> cache = new();
+    private HashSet<(long RaceId, int Turn)> cacheKey = new();
 
     /// <summary>
     /// Shared mutable instance; callers must not add to it.
     /// </summary>
-    public static readonly Dictionary<(long RaceId, int Motivation), int> None = new();
+    public static readonly Dictionary<(long RaceId, int Turn), int> None = new();
 
-    public IReadOnlyDictionary<(long RaceId, int Motivation), int> For(
+    public IReadOnlyDictionary<(long RaceId, int Turn), int> For(
         IReadOnlyList<TrackblazerEpithet> epithets,
-        HashSet<(long RaceId, int Motivation)> selected,
+        HashSet<(long RaceId, int Turn)> selected,
         IReadOnlyList<UmaRace> races)
     {
         // Set comparison ignores order, so an equal selection in any order reuses the cache
@@ -29,26 +29,26 @@ public sealed class EpithetMarginalCalculator
         if (!selected.SetEquals(cacheKey))
         {
             cache = Compute(epithets, selected, races);
-            cacheKey = new HashSet<(long RaceId, int Motivation)>(selected);
+            cacheKey = new HashSet<(long RaceId, int Turn)>(selected);
         }
 
         return cache;
     }
 
-    private static Dictionary<(long RaceId, int Motivation), int> Compute(
+    private static Dictionary<(long RaceId, int Turn), int> Compute(
         IReadOnlyList<TrackblazerEpithet> epithets,
-        HashSet<(long RaceId, int Motivation)> selected,
+        HashSet<(long RaceId, int Turn)> selected,
         IReadOnlyList<UmaRace> races)
     {
         // Evaluates the full plan once, then once per selected race, so cost grows with the
         // selection size.
         var total = TrackblazerEpithetEvaluator.TotalStatPoints(TrackblazerEpithetEvaluator.Evaluate(epithets, selected, races));
-        var result = new Dictionary<(long RaceId, int Motivation), int>();
+        var result = new Dictionary<(long RaceId, int Turn), int>();
 
         foreach (var item in selected)
         {
             // Copied so the caller's set and the outer loop's enumeration are never modified.
-            var withoutThis = new HashSet<(long RaceId, int Motivation)>(selected);
+            var withoutThis = new HashSet<(long RaceId, int Turn)>(selected);
             withoutThis.Remove(item);
 
             var totalWithout = TrackblazerEpithetEvaluator.TotalStatPoints(TrackblazerEpithetEvaluator.Evaluate(epithets, withoutThis, races));

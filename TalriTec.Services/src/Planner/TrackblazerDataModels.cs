@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 
-#nullable enable
-
 namespace TalriTec.Services.Planner
 {
     public record TrackblazerEpithet(

@@ -108,7 +108,7 @@ public static class SkillMechanicsDiff
                 string human = SkillConditionHumanizer.Humanize(term);
                 if (human.Length > 0)
                 {
-                    changes.Add(new SkillConditionChange(term, human, SkillChangeKind.Removed, null, null));
+                    changes.Add(new SkillConditionChange(term, human, SkillChangeKind.Removed));
                 }
             }
         }
@@ -118,7 +118,7 @@ public static class SkillMechanicsDiff
             string human = SkillConditionHumanizer.Humanize(term);
             if (human.Length > 0)
             {
-                changes.Add(new SkillConditionChange(term, human, SkillChangeKind.Added, null, null));
+                changes.Add(new SkillConditionChange(term, human, SkillChangeKind.Added));
             }
         }
 

@@ -24,7 +24,7 @@ public record RaceInfo(
     IReadOnlyList<Landmark> Landmarks)
 {
     public string DistanceLabel => $"{Distance}m · Turf";
-    public double Laps => (double)Distance / LapMeters;
+    public double Laps => Distance / LapMeters;
     public double FinishPercent => RaceFormatters.Wrap(StartPercent + Laps * 100.0);
 
     public double OffsetForMeters(double meters) =>
