@@ -115,7 +115,7 @@ public sealed class ModalImage
 
 /// <summary>
 /// The modal is a designed card: every column, row and diamond sits at a fixed coordinate inside
-/// its 690x508 window.
+/// its 508x710 window.
 /// </summary>
 public static class ModalLayout
 {
@@ -141,7 +141,7 @@ public static class ModalLayout
         172, StatStripLeft + (index + 1) * StatCellWidth - 2, 198);
 
     // Aptitude pills: up to four cells × three rows, each cell 77px wide. Coordinates in the
-    // 690x508 modal window.
+    // 508x710 modal window.
     public static readonly IReadOnlyDictionary<string, double> AptitudeRows = new Dictionary<string, double>
     {
         ["Track"] = 228, ["Distance"] = 255, ["Style"] = 281, // row centre lines
@@ -161,15 +161,15 @@ public static class ModalLayout
     /// <summary>The letter's own box near the pill's right edge. Cell <paramref name="index"/> is 0-3.</summary>
     public static RectangleF GradeBadge(string row, int index)
     {
-        var cx = AptitudeRows[row];
+        var centre = AptitudeRows[row];
         // For cell 0 the letter box runs from x 165 to 180, with y 219 to 237 on the Track row.
         var right = PillRight[index] - 6; // grade letter sits just inside the pill's right edge
-        return Box(right - 15, cx - 9, right, cx + 9);
+        return Box(right - 15, centre - 9, right, centre + 9);
     }
 
     /// <summary>Card header: the banner line and the character name beneath it.</summary>
-    public static readonly RectangleF Title = Box(243, 25, 420, 47);
-    public static readonly RectangleF Name = Box(243, 42, 420, 71);
+    public static readonly RectangleF Title = Box(243, 25, HeaderTextRight, 47);
+    public static readonly RectangleF Name = Box(243, 42, HeaderTextRight, 71);
     public static readonly RectangleF Rating = Box(40, 122, 130, 148);
 
     // The modal's text columns, modal-relative. The name column starts past the embedded icon, so

@@ -5,7 +5,6 @@ using Microsoft.ML.OnnxRuntime.Tensors;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
-using SixLabors.ImageSharp.Processing.Processors.Transforms;
 
 namespace TalriTec.Api.Services.Vision;
 
@@ -78,9 +77,6 @@ public sealed class OnnxTextRecognizer : ITextRecognizer, IDisposable
         // to 240, a 400×20 line to 960.
         var scaled = (int)Math.Ceiling(ModelHeight * (double)line.Width / line.Height);
         var width = Math.Max(MinWidth, scaled);
-        // The width is at least the scaled width, so this leaves scaled unchanged; only the zero
-        // padding to the right of it varies.
-        scaled = Math.Min(scaled, width);
 
         // The model was exported for 48 pixels in height; lines narrower than the minimum width
         // are left-aligned in a zero-filled input of that width.

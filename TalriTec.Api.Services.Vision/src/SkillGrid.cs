@@ -1,6 +1,3 @@
-using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.PixelFormats;
-
 namespace TalriTec.Api.Services.Vision;
 
 /// <summary>
@@ -46,7 +43,7 @@ public static class SkillGrid
 
             // Only rows 350 to 699 of the modal are searched; a list background row ends the
             // current tile.
-            for (double y = 350; y < 700; y++)
+            for (var y = ModalLayout.SkillViewportTop; y < ModalLayout.SkillViewportBottom; y++)
             {
                 if (IsListBackground(modal, column, y))
                 {
@@ -65,7 +62,7 @@ public static class SkillGrid
         }
 
         // Centres are rounded before sorting, so cells on one row read left column first.
-        return [.. Rows([.. cells]).OrderBy(cell => Math.Round(cell.Centre)).ThenBy(cell => cell.Column)];
+        return [.. Rows(cells).OrderBy(cell => Math.Round(cell.Centre)).ThenBy(cell => cell.Column)];
     }
 
     /// <summary>
@@ -103,17 +100,17 @@ public static class SkillGrid
     {
         var (scanLeft, scanRight) = ModalLayout.SkillScan(column);
         var total = 0;
-        var dark = 0;
+        var pale = 0;
         for (double x = scanLeft; x < scanRight; x += ScanStep)
         {
             if (modal.At(x, y) is not { } pixel) continue;
             total++;
             var hsv = Hsv.Of(pixel);
-            if (hsv.Saturation <= GapMaxSaturation && hsv.Value >= GapMinValue) dark++;
+            if (hsv.Saturation <= GapMaxSaturation && hsv.Value >= GapMinValue) pale++;
         }
         // A row counts as background when at least 70% of the sampled pixels are nearly
         // unsaturated and bright; pixels outside the image are not counted.
-        return total > 0 && dark >= total * 0.7;
+        return total > 0 && pale >= total * 0.7;
     }
 
     private static int? RarityAt(ModalImage modal, int column, double y)

@@ -64,7 +64,7 @@ public static class SparkList
                 known++;
             }
         }
-        return (lit, known / 3d);
+        return (lit, (double)known / ModalLayout.SparkStarOffsets.Length);
     }
 
     // Runs of rows in the list's viewport whose samples between left and right all take one kind,

@@ -1,12 +1,5 @@
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using Microsoft.ML.OnnxRuntime;
-using Microsoft.ML.OnnxRuntime.Tensors;
-using Microsoft.Extensions.Options;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
-using SixLabors.ImageSharp.Processing;
-using TalriTec.Common.Models;
 
 namespace TalriTec.Api.Services.Vision
 {

@@ -15,13 +15,12 @@ public static class TileHash
         using var image = region.Clone(context => context.Resize(9, 8, KnownResamplers.Lanczos3).Grayscale());
         ulong hash = 0;
 
-        for (var x = 0; x < 8; x++)
+        for (var row = 0; row < 8; row++)
         {
-            for (var y = 0; y < 8; y++)
+            for (var column = 0; column < 8; column++)
             {
-                // The indexer takes column then row, so y is the column and x the row here.
-                var left = image[y, x].R;
-                var right = image[y + 1, x].R;
+                var left = image[column, row].R;
+                var right = image[column + 1, row].R;
                 hash = (hash << 1) | (left < right ? 1UL : 0UL);
             }
         }

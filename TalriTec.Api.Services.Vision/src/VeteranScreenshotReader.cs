@@ -115,7 +115,7 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
         var text = await recognizer.ReadAsync(region, new TextRequest(Upscale: true, whitelist), token);
         // Everything but the digits is stripped, so a rating read as "1,234" becomes "1234". A
         // read with no digits gets confidence 0.
-        var value = Digits().Replace(text, "");
+        var value = NonDigits().Replace(text, "");
         return new ReadValue(value, value.Length == 0 ? 0d : 0.9, modal.Region(box));
     }
 
@@ -182,8 +182,8 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
         // The crop's columns are in scaled pixels, so dividing by Scale maps them back to layout
         // units. Both sides get a margin of 2 and are clamped inside the cell. For example, at
         // scale 2 with ink in columns 10 to 29, the span runs from Left+3 to Left+17.
-        var left = Math.Max(cell.Left, (float)(cell.Left + from / scale - 2));
-        var right = Math.Min(cell.Right, (float)(cell.Left + (end!.Value + 1) / scale + 2));
+        var left = Math.Max(cell.Left, (float)(cell.Left + from / scale - DigitMargin));
+        var right = Math.Min(cell.Right, (float)(cell.Left + (end!.Value + 1) / scale + DigitMargin));
         return new RectangleF(left, cell.Top, right - left, cell.Height);
     }
 
@@ -211,22 +211,22 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
     private static List<ReadGrade> Grades(ModalImage modal)
     {
         var grades = new List<ReadGrade>();
-        foreach (var (column, facilities) in ModalLayout.AptitudeNames)
+        foreach (var (row, names) in ModalLayout.AptitudeNames)
         {
-            for (var row = 0; row < facilities.Length; row++)
+            for (var index = 0; index < names.Length; index++)
             {
-                var cell = ModalLayout.GradeBadge(column, row);
+                var cell = ModalLayout.GradeBadge(row, index);
                 using var region = modal.Crop(cell);
                 if (region is null)
                 {
                     // A badge outside the crop still adds a row, with an empty grade and no
-                    // region, so every facility is listed.
-                    grades.Add(new ReadGrade(facilities[row], "", "", 0, null));
+                    // region, so every aptitude is listed.
+                    grades.Add(new ReadGrade(names[index], "", "", 0, null));
                     continue;
                 }
 
                 var (value, confidence) = GradeClassifier.Of(region);
-                grades.Add(new ReadGrade(facilities[row], value, "", confidence, modal.Region(cell)));
+                grades.Add(new ReadGrade(names[index], value, "", confidence, modal.Region(cell)));
             }
         }
         return grades;
@@ -274,7 +274,7 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
     private async Task<IReadOnlyList<ReadSupportTile>> DeckAsync(ModalImage modal, CancellationToken token)
     {
         var pending = new List<(Task<string> Read, Func<string, ReadSupportTile> Row)>();
-        for (var slot = 0; slot < 6; slot++)
+        for (var slot = 0; slot < Veteran.DeckSlots; slot++)
         {
             var marks = DeckTiles.Read(modal, slot);
             if (marks is null)
@@ -351,7 +351,7 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
                 // group before the next stat spark. A banner before any stat spark gets -1.
                 var sectionGroup = group;
                 var sectionWhere = modal.Region(band);
-                var sectionContentY = shift + sort - 340;
+                var sectionContentY = shift + sort - ModalLayout.SparkViewportTop;
                 pending.Add((ReadCellAsync(pill, new TextRequest(Upscale: true) { Style = TextStyle.Banner, Threshold = PillThreshold },
                     token), title => new ReadSparkRow(title, "Section", 0, 0d,
                         title.Length == 0 ? 0d : 0.7, sectionGroup, 0, sectionWhere)
@@ -379,18 +379,17 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
                 request = request with { Style = TextStyle.Banner, Threshold = PillThreshold };
             }
             var (stars, starsConfidence) = SparkList.Stars(modal, cell.Column, cell.Centre);
-            var sparkCell = cell;
             // The group keeps changing as the loop goes on. The row must capture its value now,
             // because the lambda only runs after every read has been started.
             var rowGroup = group;
             var rowWhere = modal.Region(box);
-            var rowContentY = shift + cell.Centre - 340;
+            var rowContentY = shift + cell.Centre - ModalLayout.SparkViewportTop;
             // An empty white spark is dropped. An empty coloured spark is still kept, with
             // confidence 0, so its stars and position are not lost.
-            pending.Add((ReadCellAsync(region, request, token), text => sparkCell.Kind == "White" && text.Length == 0
+            pending.Add((ReadCellAsync(region, request, token), text => cell.Kind == "White" && text.Length == 0
                 ? null
-                : new ReadSparkRow(text, sparkCell.Kind, stars, starsConfidence,
-                    text.Length == 0 ? 0d : 0.7, rowGroup, sparkCell.Column, rowWhere)
+                : new ReadSparkRow(text, cell.Kind, stars, starsConfidence,
+                    text.Length == 0 ? 0d : 0.7, rowGroup, cell.Column, rowWhere)
                 { ContentY = rowContentY }));
         }
 
@@ -461,7 +460,7 @@ public sealed partial class VeteranScreenshotReader(ITextRecognizer recognizer) 
     private static partial Regex TrailingDigits();
 
     [GeneratedRegex(@"[^0-9]")]
-    private static partial Regex Digits();
+    private static partial Regex NonDigits();
 
     /// <summary>
     /// \D* skips the colon and spaces, so "Races: 24 Wins: 7" yields 24 and 7. Either value can be
