@@ -1,5 +1,4 @@
 using Avalonia.Media.Imaging;
-using CaptureImageCache = TalriTec.Capture.Library.ImageCache;
 using TalriTec.Services.Veterans;
 
 namespace TalriTec.Capture.App;
@@ -8,7 +7,7 @@ namespace TalriTec.Capture.App;
 /// Decodes small icons for display. The cache delivers each icon as a file path. Decoding is done once per icon;
 /// a later request for the same icon reuses the bitmap rather than decoding again.
 /// </summary>
-public sealed class IconLoader(CaptureImageCache cache)
+public sealed class IconLoader(ImageCache cache)
 {
     private const int Width = 48;
     private readonly Dictionary<string, Bitmap> loaded = [];

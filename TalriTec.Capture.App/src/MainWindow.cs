@@ -17,57 +17,57 @@ public partial class MainWindow : Window
 
     public MainWindow()
     {
-        this.InitializeComponent();
-        this.Title = "TeioStep Capture";
+        InitializeComponent();
+        Title = "TeioStep Capture";
 
-        var configPath = System.IO.Path.Combine(System.AppContext.BaseDirectory, "capture.json");
-        this.context = new CaptureContext(CaptureConfig.Load(configPath), configPath);
-        CaptureTheme.Apply(this.context.Config.Theme);
+        var configPath = Path.Combine(AppContext.BaseDirectory, "capture.json");
+        context = new CaptureContext(CaptureConfig.Load(configPath), configPath);
+        CaptureTheme.Apply(context.Config.Theme);
 
-        this.Run.Attach(this.context);
-        this.Library.Attach(this.context);
-        this.Details.Attach(this.context);
-        this.Review.Attach(this.context);
-        this.Settings.Attach(this.context);
+        Run.Attach(context);
+        Library.Attach(context);
+        Details.Attach(context);
+        Review.Attach(context);
+        Settings.Attach(context);
 
-        this.Run.RunningChanged += this.OnRunningChanged;
-        this.Library.CareerOpened += this.OnCareerOpened;
-        this.Library.CareerViewed += this.OnCareerViewed;
-        this.Library.Logged += message => this.Run.Append(message);
-        this.Details.Done += this.OnDetailsDone;
-        this.Review.Done += this.OnReviewDone;
-        this.Review.Logged += message => this.Run.Append(message);
-        this.Settings.Logged += message => this.Run.Append(message);
-        this.wired = true;
+        Run.RunningChanged += OnRunningChanged;
+        Library.CareerOpened += OnCareerOpened;
+        Library.CareerViewed += OnCareerViewed;
+        Library.Logged += message => Run.Append(message);
+        Details.Done += OnDetailsDone;
+        Review.Done += OnReviewDone;
+        Review.Logged += message => Run.Append(message);
+        Settings.Logged += message => Run.Append(message);
+        wired = true;
     }
 
     protected override async void OnOpened(EventArgs e)
     {
         base.OnOpened(e);
 
-        this.Run.Append("Loading the dataset...");
-        LoadOutcome outcome = await this.context.ReadyAsync();
-        this.Run.Append(outcome.Ready ? "Dataset loaded." : outcome.Message);
+        Run.Append("Loading the dataset...");
+        LoadOutcome outcome = await context.ReadyAsync();
+        Run.Append(outcome.Ready ? "Dataset loaded." : outcome.Message);
     }
 
     protected override void OnClosed(EventArgs e)
     {
         base.OnClosed(e);
-        this.context.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        context.DisposeAsync().AsTask().GetAwaiter().GetResult();
     }
 
     // The settings stay put while a capture runs.
     private async void OnRunningChanged(bool running)
     {
-        this.SettingsTab.IsEnabled = !running;
+        SettingsTab.IsEnabled = !running;
 
         if (!running)
         {
-            this.Library.Invalidate();
+            Library.Invalidate();
 
-            if (ReferenceEquals(this.Tabs.SelectedItem, this.LibraryTab))
+            if (ReferenceEquals(Tabs.SelectedItem, LibraryTab))
             {
-                await this.Library.ShowAsync();
+                await Library.ShowAsync();
             }
         }
     }
@@ -75,76 +75,76 @@ public partial class MainWindow : Window
     // Opening a queued career loads it for review and goes straight to that page.
     private async void OnCareerOpened(CapturedCareer career)
     {
-        if (await this.Review.LoadAsync(career))
+        if (await Review.LoadAsync(career))
         {
-            this.ReviewTab.IsEnabled = true;
-            this.Tabs.SelectedItem = this.ReviewTab;
+            ReviewTab.IsEnabled = true;
+            Tabs.SelectedItem = ReviewTab;
         }
         else
         {
-            this.Run.Append("Nothing left to check.");
+            Run.Append("Nothing left to check.");
         }
     }
 
     // One of the library's own careers, opened to look at - not a queued one to fill in.
     private void OnCareerViewed(IReadOnlyList<CapturedCareer> shown, int index)
     {
-        if (this.Details.Load(shown, index))
+        if (Details.Load(shown, index))
         {
-            this.DetailsTab.IsEnabled = true;
-            this.Tabs.SelectedItem = this.DetailsTab;
+            DetailsTab.IsEnabled = true;
+            Tabs.SelectedItem = DetailsTab;
         }
     }
 
     private void OnDetailsDone()
     {
-        this.DetailsTab.IsEnabled = false;
-        this.Tabs.SelectedItem = this.LibraryTab;
+        DetailsTab.IsEnabled = false;
+        Tabs.SelectedItem = LibraryTab;
     }
 
     private async void OnReviewDone()
     {
-        this.ReviewTab.IsEnabled = false;
-        this.Tabs.SelectedItem = this.LibraryTab;
+        ReviewTab.IsEnabled = false;
+        Tabs.SelectedItem = LibraryTab;
 
-        await this.Library.ReloadAsync();
+        await Library.ReloadAsync();
     }
 
     // Escape finishes checking.
     protected override void OnKeyDown(KeyEventArgs args)
     {
         // Keys typed into a text box stay with it.
-        if (this.FocusManager?.GetFocusedElement() is TextBox)
+        if (FocusManager?.GetFocusedElement() is TextBox)
         {
             base.OnKeyDown(args);
             return;
         }
 
-        if (args.Key == Key.Escape && ReferenceEquals(this.Tabs.SelectedItem, this.ReviewTab))
+        if (args.Key == Key.Escape && ReferenceEquals(Tabs.SelectedItem, ReviewTab))
         {
             args.Handled = true;
-            this.OnReviewDone();
+            OnReviewDone();
             return;
         }
 
         // On the uma page the arrows step and Escape leaves.
-        if (ReferenceEquals(this.Tabs.SelectedItem, this.DetailsTab))
+        if (ReferenceEquals(Tabs.SelectedItem, DetailsTab))
         {
             switch (args.Key)
             {
                 case Key.Escape:
                     args.Handled = true;
-                    this.OnDetailsDone();
+                    OnDetailsDone();
                     return;
 
                 case Key.Left:
                     args.Handled = true;
-                    this.Details.Step(-1);
+                    Details.Step(-1);
                     return;
 
                 case Key.Right:
                     args.Handled = true;
-                    this.Details.Step(1);
+                    Details.Step(1);
                     return;
             }
         }
@@ -154,9 +154,9 @@ public partial class MainWindow : Window
 
     private async void OnTabChanged(object? sender, SelectionChangedEventArgs args)
     {
-        if (this.wired && ReferenceEquals(this.Tabs.SelectedItem, this.LibraryTab))
+        if (wired && ReferenceEquals(Tabs.SelectedItem, LibraryTab))
         {
-            await this.Library.ShowAsync();
+            await Library.ShowAsync();
         }
     }
 }

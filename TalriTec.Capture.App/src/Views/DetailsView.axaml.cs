@@ -67,7 +67,7 @@ public sealed partial class DetailsView : UserControl
     /// </summary>
     private int drawing;
 
-    /// <summary>Fires when the user is done here and wants the tracker back.</summary>
+    /// <summary>Fires when the user is done here and wants the library back.</summary>
     public event Action? Done;
 
     public DetailsView() => InitializeComponent();
@@ -144,9 +144,9 @@ public sealed partial class DetailsView : UserControl
 
         if (record.Rating > 0)
         {
-            var id = VeteranRanks.OfRating(record.Rating);
-            RatingText.Text = $"{VeteranRanks.Labels[id - 1]}   {record.Rating}";
-            Fill(RatingImage, context.Icons.LoadAssetAsync(UmaIcons.RatingBadge(id), BadgeWidth));
+            var rank = VeteranRanks.OfRating(record.Rating);
+            RatingText.Text = $"{VeteranRanks.Labels[rank - 1]}   {record.Rating}";
+            Fill(RatingImage, context.Icons.LoadAssetAsync(UmaIcons.RatingBadge(rank), BadgeWidth));
         }
         else
         {
@@ -171,7 +171,7 @@ public sealed partial class DetailsView : UserControl
     private List<SparkOwner> Pool(Veteran record)
     {
         var owners = new List<SparkOwner> { new("This uma", record, Self: true) };
-        for (var slot = 0; slot < 2; slot++)
+        for (var slot = 0; slot < Veteran.ParentSlots; slot++)
         {
             var id = slot < record.ParentIds.Count ? record.ParentIds[slot] : "";
             var parent = string.IsNullOrEmpty(id) || id == record.Id ? null : context.Library.Records.Find(id);
@@ -335,7 +335,7 @@ public sealed partial class DetailsView : UserControl
             if (column.IsSet)
             {
                 var badge = new Image { Height = 22, HorizontalAlignment = HorizontalAlignment.Center };
-                Fill(badge, context.Icons.LoadAssetAsync(UmaIcons.StatRank(column.Rank), 48));
+                Fill(badge, context.Icons.LoadAssetAsync(UmaIcons.StatRank(column.Rank)));
                 stack.Children.Add(badge);
             }
 

@@ -148,9 +148,7 @@ public partial class LibraryView : UserControl
     /// <summary>The ticked careers, in the order they sit.</summary>
     private IReadOnlyList<CapturedCareer> Selected()
     {
-        var careers = new List<CapturedCareer>();
-        careers.AddRange(context!.Library.Captured.Where(career => picked.Contains(career.VeteranId)));
-        return careers;
+        return context!.Library.Captured.Where(career => picked.Contains(career.VeteranId)).ToList();
     }
 
     /// <summary>
@@ -225,7 +223,7 @@ public partial class LibraryView : UserControl
         ShowSelection();
     }
 
-    private void OnSearchChanged(object? sender, Avalonia.Controls.TextChangedEventArgs e)
+    private void OnSearchChanged(object? sender, TextChangedEventArgs e)
     {
         if (!stale)
         {
@@ -308,14 +306,14 @@ public partial class LibraryView : UserControl
             return;
         }
 
-        var file = await top.StorageProvider.SaveFilePickerAsync(new Avalonia.Platform.Storage.FilePickerSaveOptions
+        var file = await top.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
         {
             Title = "Export captured careers",
             SuggestedFileName = $"veterans-{DateTime.Now:yyyyMMdd-HHmm}.zip",
             DefaultExtension = "zip",
             FileTypeChoices =
             [
-                new Avalonia.Platform.Storage.FilePickerFileType("Zip archive") { Patterns = ["*.zip"] },
+                new FilePickerFileType("Zip archive") { Patterns = ["*.zip"] },
             ],
         });
 
@@ -331,13 +329,13 @@ public partial class LibraryView : UserControl
 
         DatasetStamp stamp = await context!.Resolver.StampAsync();
 
-        var skipped = await Task.Run(() => BundleWriter.WriteAsync(
+        var withScreenshots = await Task.Run(() => BundleWriter.WriteAsync(
             path, library, careers, stamp, CancellationToken.None));
 
         Draw();
-        SelectionText.Text = skipped == 0
+        SelectionText.Text = withScreenshots == 0
             ? $"Exported {careers.Count}, all read cleanly"
-            : $"Exported {careers.Count}, {skipped} with screenshots";
+            : $"Exported {careers.Count}, {withScreenshots} with screenshots";
     }
 
     private async void OnDelete(object? sender, RoutedEventArgs e)

@@ -159,10 +159,10 @@ public partial class ReviewView : UserControl
 
         // The cut-out sits beside the reading it came from.
         Grid layout = new() { ColumnDefinitions = new ColumnDefinitions("Auto,*") };
-        Border? pixels = Pixels(issue);
-        if (pixels is not null)
+        Border? cutOut = Pixels(issue);
+        if (cutOut is not null)
         {
-            layout.Children.Add(pixels);
+            layout.Children.Add(cutOut);
         }
         Grid.SetColumn(body, 1);
         layout.Children.Add(body);
@@ -236,7 +236,7 @@ public partial class ReviewView : UserControl
         return new Bitmap(stream);
     }
 
-    private WrapPanel Choices(System.Collections.Generic.IEnumerable<ReviewChoice> choices)
+    private WrapPanel Choices(IEnumerable<ReviewChoice> choices)
     {
         WrapPanel panel = new() { Orientation = Avalonia.Layout.Orientation.Horizontal };
         foreach (ReviewChoice choice in choices)

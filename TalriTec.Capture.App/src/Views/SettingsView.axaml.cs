@@ -22,7 +22,7 @@ public partial class SettingsView : UserControl
         AddHandler(
             KeyDownEvent,
             OnAbortKeyDown,
-            Avalonia.Interactivity.RoutingStrategies.Tunnel,
+            RoutingStrategies.Tunnel,
             handledEventsToo: false);
     }
 
