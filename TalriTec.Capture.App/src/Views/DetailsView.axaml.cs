@@ -48,8 +48,8 @@ public sealed partial class DetailsView : UserControl
 
     /// <summary>Stat sprite file for each blue spark key, in the order the stats are listed.</summary>
     private static readonly Dictionary<string, string> BlueSparkIcons = LegacySparks.BlueKeys
-        .Select((key, index) => (key, CmFormatters.Stats[index].Item2))
-        .ToDictionary(pair => pair.Item1, pair => pair.Item2);
+        .Select((key, index) => (key, CmFormatters.Stats[index].Icon))
+        .ToDictionary(pair => pair.key, pair => pair.Icon);
 
     private static readonly Dictionary<string, Bitmap?> Sprites = new();
 

@@ -170,7 +170,7 @@ public static class CmDecks
     private static int StyleRank(string style)
     {
         for (var index = 0; index < CmFormatters.Styles.Count; index++)
-            if (string.Equals(CmFormatters.Styles[index].Item1, style, StringComparison.OrdinalIgnoreCase)) return index;
+            if (string.Equals(CmFormatters.Styles[index].Code, style, StringComparison.OrdinalIgnoreCase)) return index;
         // A rank one past the last index places every unmatched style, including an empty one,
         // after all known styles.
         return CmFormatters.Styles.Count; // unclassified last

@@ -8,7 +8,7 @@ public static class CmFormatters
         [("front", "Front"), ("pace", "Pace"), ("late", "Late"), ("end", "End")];
 
     /// <summary>The five stats in sheet order: the stat's name, and the sprite file that labels it.</summary>
-    public static readonly IReadOnlyList<(string Key, string Label)> Stats =
+    public static readonly IReadOnlyList<(string Name, string Icon)> Stats =
     [
         ("Speed", "card_type_spd.png"), ("Stamina", "card_type_stam.png"), ("Power", "card_type_pwr.png"),
         ("Guts", "card_type_gut.png"), ("Wit", "card_type_wit.png"),
@@ -26,7 +26,7 @@ public static class CmFormatters
         for (var index = 0; index < StatKeys.Count; index++)
         {
             if (string.Equals(StatKeys[index], stat, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(Stats[index].Key, stat, StringComparison.OrdinalIgnoreCase))
+                || string.Equals(Stats[index].Name, stat, StringComparison.OrdinalIgnoreCase))
                 return index;
         }
         return -1;

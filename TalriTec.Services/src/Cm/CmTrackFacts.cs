@@ -1,6 +1,3 @@
-using TalriTec.Common.Models;
-using TalriTec.Services.Shared;
-
 namespace TalriTec.Services.Cm;
 
 public sealed record CmTrackFacts(

@@ -48,8 +48,8 @@ public static class DeckAggregator
 
             // A slot counts as holding this type only when every option is of it; a split slot
             // with mixed types still adds its matching options to the bucket.
-            int hasCardCount = bucket.Count(slot => slot.Options.All(card => card.Type == bucketType));
-            perType.Add(new DeckTypeEffects(bucketType, hasCardCount, bucket.Count, Order(totals)));
+            int cardCount = bucket.Count(slot => slot.Options.All(card => card.Type == bucketType));
+            perType.Add(new DeckTypeEffects(bucketType, cardCount, bucket.Count, Order(totals)));
         }
 
         // Global effect types are summed once over all occupied slots, using every option
@@ -110,7 +110,7 @@ public static class DeckAggregator
     {
         var values = new Dictionary<int, (string Name, int Value)>();
         // A card with no recorded limit break is valued at level 4.
-        int limitBreak = limitBreaks.GetValueOrDefault(card.SupportId, 4);
+        int limitBreak = limitBreaks.GetValueOrDefault(card.SupportId, SupportFilter.MaxLimitBreak);
 
         foreach (var effect in card.Effects.Where(effect => includeTypeId(effect.TypeId)))
         {

@@ -16,7 +16,7 @@ public record DeckEffectBreakdown(
     /// <summary>
     /// An empty breakdown.
     /// </summary>
-    public static readonly DeckEffectBreakdown Empty = new(System.Array.Empty<DeckTypeEffects>(), System.Array.Empty<DeckEffectTotal>());
+    public static readonly DeckEffectBreakdown Empty = new(Array.Empty<DeckTypeEffects>(), Array.Empty<DeckEffectTotal>());
 
     /// <summary>
     /// Whether any total in the breakdown comes from the adjustable split.

@@ -1,5 +1,3 @@
-using TalriTec.Services.Deck;
-
 namespace TalriTec.Services.Deck;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using TalriTec.Abstractions;
-using TalriTec.Common;
 using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Deck;
@@ -71,7 +70,7 @@ public sealed class DeckSlotEditor
                 {
                     continue;
                 }
-                AddOption(slot, card, Math.Clamp(option.LimitBreak, 0, 4));
+                AddOption(slot, card, Math.Clamp(option.LimitBreak, 0, SupportFilter.MaxLimitBreak));
             }
         }
         // Saved entries may mark several slots as borrow; the first one in slot order is kept.
@@ -100,7 +99,7 @@ public sealed class DeckSlotEditor
         {
             var slot = slots[i];
             var options = slot.Options
-                .Select(card => new DeckCardEntry(card.SupportId, limitBreaks.GetValueOrDefault(card.SupportId, 4)))
+                .Select(card => new DeckCardEntry(card.SupportId, limitBreaks.GetValueOrDefault(card.SupportId, SupportFilter.MaxLimitBreak)))
                 .ToList();
             entries.Add(new DeckSlotEntry(options, slot.IsBorrow, slot.Flex, slot.FlexType));
         }
@@ -120,7 +119,7 @@ public sealed class DeckSlotEditor
                             other.Options.Any(option => option.CharId == charId));
 
     /// <summary>The first slot a new drop should fill; -1 when none is open.</summary>
-    public int FirstSlotFor() => Array.FindIndex(
+    public int FirstOpenSlot() => Array.FindIndex(
         slots, slot => slot.IsEmpty && slot.Flex == DeckSlotFlex.None);
 
     public DeckPlacementResult AddCard(UmaSupportCard card, int limitBreak)
@@ -135,7 +134,7 @@ public sealed class DeckSlotEditor
         {
             return DeckPlacementResult.UmaUsedElsewhere;
         }
-        var slot = FirstSlotFor();
+        var slot = FirstOpenSlot();
         if (slot < 0)
         {
             // No open slot can mean that empty slots exist but are all reserved by a flex setting,
@@ -226,7 +225,7 @@ public sealed class DeckSlotEditor
         // Only the stored level is clamped to 0..4; derived sets are untouched because levels do
         // not affect them.
         limitBreaks[supportId] =
-            Math.Clamp(level, 0, 4);
+            Math.Clamp(level, 0, SupportFilter.MaxLimitBreak);
     }
 
     public void SetFlex(DeckSlotFlexChange change)

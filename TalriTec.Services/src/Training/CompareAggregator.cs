@@ -1,5 +1,3 @@
-using TalriTec.Common.Models;
-
 namespace TalriTec.Services.Training;
 
 public static class CompareAggregator

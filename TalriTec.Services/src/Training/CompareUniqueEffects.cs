@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Training;

@@ -1,5 +1,3 @@
-using TalriTec.Abstractions;
-
 namespace TalriTec.Services.Training;
 
 public static class FacilityDisplay
@@ -31,7 +29,7 @@ public static class FacilityDisplay
     public static string Icon(TrainingType facility) => TrainingCalculator.FacilityIcon(facility);
 
     /// <summary>Stat color per facility.</summary>
-    public static string Hue(TrainingType facility) => facility switch
+    public static string Color(TrainingType facility) => facility switch
     {
         TrainingType.Speed => "#378ADD",
         TrainingType.Stamina => "#E24B4A",

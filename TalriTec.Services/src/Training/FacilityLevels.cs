@@ -1,5 +1,3 @@
-using TalriTec.Abstractions;
-
 namespace TalriTec.Services.Training;
 
 /// <summary>Trainee facility levels backing the compare view; every facility starts at the maximum level.</summary>

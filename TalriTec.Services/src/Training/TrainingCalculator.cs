@@ -6,5 +6,5 @@ namespace TalriTec.Services.Training;
 public static class TrainingCalculator
 {
     /// <summary>A facility's icon: the stat icon of the support type it trains (both enums list the stats in one order).</summary>
-    public static string FacilityIcon(TrainingType facility) => UmaIcons.SupportType((SupportCardType)(int)facility);
+    public static string FacilityIcon(TrainingType facility) => UmaIcons.SupportType((SupportCardType)facility);
 }

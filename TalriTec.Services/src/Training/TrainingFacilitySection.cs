@@ -1,5 +1,3 @@
-using TalriTec.Data;
-
 namespace TalriTec.Services.Training;
 
 public record TrainingFacilitySection(

@@ -3,8 +3,8 @@ using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Training;
 
-/// <summary>One facility cell across the five support-card tiers. At(level)
-/// clamps the level to 1–5 and returns that tier's value.</summary>
+/// <summary>One facility cell across the five facility levels. At(level)
+/// clamps the level to 1–5 and returns that level's value.</summary>
 public readonly record struct GainRange(int Level1, int Level2, int Level3, int Level4, int Level5)
 {
     public int At(int level) => Math.Clamp(level, 1, 5) switch

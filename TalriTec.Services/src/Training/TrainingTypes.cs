@@ -1,4 +1,3 @@
-using System.Collections.Frozen;
 using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Training;

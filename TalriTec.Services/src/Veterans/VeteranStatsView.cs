@@ -18,8 +18,8 @@ public static class VeteranStatsView
             stats.Guts,
             stats.Wisdom
         ]).Select((value, index) => new VeteranStatColumn(
-            CmFormatters.Stats[index].Key,
-            CmFormatters.Stats[index].Label,
+            CmFormatters.Stats[index].Name,
+            CmFormatters.Stats[index].Icon,
             CmFormatters.StatColors[index],
             value))
     ];
