@@ -1,4 +1,3 @@
-using TalriTec.Common;
 using TalriTec.Services.Cm;
 using TalriTec.Services.Track;
 

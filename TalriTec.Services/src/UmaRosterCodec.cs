@@ -22,23 +22,23 @@ public static class UmaRosterCodec
 
     public static string Encode(string name, IReadOnlyList<UmaRosterEntry> entries)
     {
-        var raw = Encoding.UTF8.GetBytes(name ?? string.Empty);
-        if (raw.Length > MaxNameBytes)
+        var nameBytes = Encoding.UTF8.GetBytes(name ?? string.Empty);
+        if (nameBytes.Length > MaxNameBytes)
         {
-            raw = raw[..MaxNameBytes];
+            nameBytes = nameBytes[..MaxNameBytes];
         }
 
         // The layout is a version byte, a name-length byte, the name bytes, a little-endian ushort
         // count, then five bytes per entry. For example, a 4-byte name with 3 entries gives 2 + 4
         // + 2 + 15 = 23 bytes.
-        var buffer = new byte[2 + raw.Length + sizeof(ushort) + (entries.Count * EntryBytes)];
+        var buffer = new byte[2 + nameBytes.Length + sizeof(ushort) + (entries.Count * EntryBytes)];
 
         // [version][name length]
         buffer[0] = Version;
-        buffer[1] = (byte)raw.Length;
-        raw.CopyTo(buffer, 2);
+        buffer[1] = (byte)nameBytes.Length;
+        nameBytes.CopyTo(buffer, 2);
 
-        var offset = 2 + raw.Length;
+        var offset = 2 + nameBytes.Length;
         BinaryPrimitives.WriteUInt16LittleEndian(buffer.AsSpan(offset), (ushort)entries.Count);
         offset += sizeof(ushort);
 

@@ -214,10 +214,10 @@ public sealed class RosterIngestQueue<TItem> where TItem : class
     private int PositionFrom(TItem anchor, IReadOnlyList<TItem> fullOrder)
     {
         // Keyed by item equality, so items must be distinct within Items or later duplicates win.
-        var indexBySlug = new Dictionary<TItem, int>();
+        var indexByItem = new Dictionary<TItem, int>();
         for (var index = 0; index < Items!.Count; index++)
         {
-            indexBySlug[Items[index]] = index;
+            indexByItem[Items[index]] = index;
         }
 
         // If the anchor is not in fullOrder the search starts from the beginning.
@@ -235,7 +235,7 @@ public sealed class RosterIngestQueue<TItem> where TItem : class
         // present.
         for (var index = anchorOrder; index < fullOrder.Count; index++)
         {
-            if (indexBySlug.TryGetValue(fullOrder[index], out var position))
+            if (indexByItem.TryGetValue(fullOrder[index], out var position))
             {
                 return position;
             }

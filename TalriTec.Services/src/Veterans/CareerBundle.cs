@@ -1,9 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.IO.Compression;
-using System.Linq;
-using System.Text.Json;
-using System.Text.Json.Serialization;
+using TalriTec.Abstractions;
 
 namespace TalriTec.Services.Veterans;
 
@@ -15,7 +10,7 @@ public record CareerManifest(
 }
 
 public record BundleCareer(
-    Abstractions.Veteran Record,
+    Veteran Record,
     DateTimeOffset CapturedAt,
     int Doubtful,
     int Unread,
@@ -30,14 +25,14 @@ public record VeteranBundle(
     DatasetStamp? Dataset,
     DateTimeOffset CreatedAt,
     IReadOnlyList<BundleCareer> Careers,
-    IReadOnlyList<Abstractions.Veteran> Lineage)
+    IReadOnlyList<Veteran> Lineage)
 {
     public const int CurrentVersion = 2;
     public const string FileName = "bundle.json";
 
-    public static IReadOnlyList<Abstractions.Veteran> LineageOf(
-        IEnumerable<Abstractions.Veteran> careers,
-        Func<string, Abstractions.Veteran?> find)
+    public static IReadOnlyList<Veteran> LineageOf(
+        IEnumerable<Veteran> careers,
+        Func<string, Veteran?> find)
     {
         var shipped = careers.Select(career => career.Id).ToHashSet(StringComparer.Ordinal);
         return [.. careers

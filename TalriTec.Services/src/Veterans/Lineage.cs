@@ -148,9 +148,9 @@ public static class Lineage
 
         // The indexer cannot miss here, because Resolve returned non-null only after finding
         // parentId in records.
-        Veteran raw = records[parentId];
+        Veteran parentRecord = records[parentId];
         List<LineageMember> grandparents = [];
-        grandparents.AddRange(raw.ParentIds.Select(id => Resolve(ownId, id, records, cards)!));
+        grandparents.AddRange(parentRecord.ParentIds.Select(id => Resolve(ownId, id, records, cards)!));
 
         return new LineageBranch(parent, [.. grandparents]);
     }
@@ -203,7 +203,7 @@ public static class Lineage
     {
         List<LineageMember> empty = [];
         // Two null slots give an unresolved parent's row the same shape as a resolved one.
-        empty.AddRange(Enumerable.Range(0, 2).Select(_ => (LineageMember)null!));
+        empty.AddRange(Enumerable.Range(0, Veteran.ParentSlots).Select(_ => (LineageMember)null!));
 
         return empty;
     }

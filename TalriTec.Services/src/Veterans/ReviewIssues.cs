@@ -44,7 +44,7 @@ public static class ReviewIssues {
             Quality = field.Quality,
             Source = field.Source,
             Choices = [.. Closest(cards, field.ReadText).Select(card => CardChoice(review, card))],
-            Search = typed => Named((IEnumerable<UmaCharacterCardSummary>)cards, typed).Select(card => CardChoice(review, card)).ToArray(),
+            Search = typed => Named(cards, typed).Select(card => CardChoice(review, card)).ToArray(),
             Confirm = review.CardId > 0 ? () => review.Settle(ReviewCell.Card) : null,
             Drop = () => {
                 // Dropping stores 0 and then settles the cell, so the card counts as looked at and
@@ -180,7 +180,7 @@ public static class ReviewIssues {
                 Reading = support is null ? "" : SupportName(support),
                 Quality = slot.Quality,
                 Source = slot.Source,
-                Search = typed => Named((IEnumerable<UmaSupportCardSummary>)supports, typed).Select(row => DeckChoice(review, slot, row)).ToArray(),
+                Search = typed => Named(supports, typed).Select(row => DeckChoice(review, slot, row)).ToArray(),
                 Confirm = slot.Resolved ? review.ConfirmDeck : null,
                 Drop = () => SetSlot(review, slot.Slot, 0, 0, false),
             });
@@ -214,7 +214,7 @@ public static class ReviewIssues {
         // missing or unresolved becomes an empty card (0, 0, false), so changing slot 2 never
         // keeps a guess in another slot.
         var bySlot = review.Deck.ToDictionary(card => card.Slot);
-        review.SetDeck([.. Enumerable.Range(0, 6).Select(index => {
+        review.SetDeck([.. Enumerable.Range(0, Veteran.DeckSlots).Select(index => {
             if (index == slot) return new VeteranDeckCard(supportId, limitBreak, borrowed);
             return bySlot.TryGetValue(index, out var row) && row.Resolved
                 ? new VeteranDeckCard(row.SupportId, row.LimitBreak, row.Borrowed)
@@ -253,7 +253,7 @@ public static class ReviewIssues {
     }
 
     private static IEnumerable<MatchedSpark> Sparks(MatchedSparkGroup group)
-        => new MatchedSpark?[] { group.Blue, group.Pink, group.Unique }.OfType<MatchedSpark>().Cast<MatchedSpark>().Concat(group.Whites);
+        => new MatchedSpark?[] { group.Blue, group.Pink, group.Unique }.OfType<MatchedSpark>().Concat(group.Whites);
 
     /// <summary>Stat and aptitude sparks pick from their closed key lists, every spark picks its star
     /// count, and any other spark is found by name.</summary>
@@ -265,7 +265,7 @@ public static class ReviewIssues {
             "Aptitude" => LegacySparks.PinkKeys,
             _ => [],
         };
-        ReviewIssue issue = new() {
+        return new ReviewIssue {
             Kind = ReviewIssueKind.Spark,
             Label = $"{block} {spark.Kind.ToLowerInvariant()} spark",
             ReadText = spark.ReadText,
@@ -282,7 +282,6 @@ public static class ReviewIssues {
             Confirm = spark is { Resolved: true, Stars: > 0 } ? () => review.ConfirmSpark(spark) : null,
             Drop = () => review.DropSpark(spark),
         };
-        return issue;
     }
 
     private static IEnumerable<UmaCharacterCardSummary> Closest(IReadOnlyList<UmaCharacterCardSummary> cards, string readText) {

@@ -1,6 +1,6 @@
 namespace TalriTec.Services.Veterans;
 
-/// <summary>One chosen-skill row of the prefilled donation prompt (Screens/DonationReview.md), mutable while it is on screen: the player swaps any read for another known skill, drops a row, or rescues one from Unrecognized. Comparison and explanation still read the match's recorded <see cref="MatchedSkill"/>; only the submitted skill ids reflect this.</summary>
+/// <summary>One chosen-skill row of the prefilled donation prompt, mutable while it is on screen: the player swaps any read for another known skill, drops a row, or rescues one from Unrecognized. Comparison and explanation still read the match's recorded <see cref="MatchedSkill"/>; only the submitted skill ids reflect this.</summary>
 public sealed class ReviewSkill(MatchedSkill read)
 {
     public MatchedSkill Read { get; } = read;

@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Text;
 using TalriTec.Abstractions;
-using TalriTec.Common;
 using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Veterans;
@@ -34,9 +33,6 @@ public static class ScreenshotMatcher
     private const double ConfidentMarker = 0.5;
     // A read at least this long that opens a longer name counts as that name.
     private const int MinPrefixAnchor = 12;
-    /// <summary>
-    /// MaxTailJunk and MinTailAnchor restate the 3 and 4 written out in NameErrorRate.
-    /// </summary>
     private const int MaxTailJunk = 3;
     private const int MinTailAnchor = 4;
     /// <summary>
@@ -211,9 +207,9 @@ public static class ScreenshotMatcher
         // which caps quality at plausible.
         if (title.Length > 0 && copies.Count > 1)
         {
-            var read = copies.Select(card => (Card: card, Error: ErrorRate(title, Normalize(card.Title)))).OrderBy(match => match.Error).First();
-            matchedCopy = read.Card;
-            titleError = read.Error;
+            var byTitle = copies.Select(card => (Card: card, Error: ErrorRate(title, Normalize(card.Title)))).OrderBy(match => match.Error).First();
+            matchedCopy = byTitle.Card;
+            titleError = byTitle.Error;
         }
         else if (copies.Count == 1) { titleError = 0; }
         var quality = Clear(best.Error, second) && titleError <= MaxErrorRate ? MatchQuality.Confident : MatchQuality.Plausible;
@@ -280,7 +276,7 @@ public static class ScreenshotMatcher
                 build = build.With(name, letter);
             }
             var cellQuality = letter.Length == 0 ? MatchQuality.Missing
-                : grade !.Confidence >= ConfidentMarker ? MatchQuality.Confident : MatchQuality.Plausible;
+                : grade!.Confidence >= ConfidentMarker ? MatchQuality.Confident : MatchQuality.Plausible;
             cells.Add(new MatchedGrade(name, letter, cellQuality, Source(shot, grade?.Region)));
         }
         // A build with at least one grade is kept even when others are missing; those make it
@@ -458,8 +454,8 @@ public static class ScreenshotMatcher
         string candidate = Normalize(name);
         double error = ErrorRate(read, candidate);
         // For example read "swiftfootedxy" against name "swiftfooted" scores 0 instead of 2/13.
-        if (error > 0 && candidate.Length >= 4 && read.StartsWith(candidate, StringComparison.Ordinal)
-            && read.Length - candidate.Length <= 3)
+        if (error > 0 && candidate.Length >= MinTailAnchor && read.StartsWith(candidate, StringComparison.Ordinal)
+            && read.Length - candidate.Length <= MaxTailJunk)
         {
             return 0;
         }
@@ -496,9 +492,8 @@ public static class ScreenshotMatcher
 
     internal static int Edits(string left, string right)
     {
-        int[] previous = Rows(left, right);
         // The last cell of the final row is the full Levenshtein distance.
-        return previous[^1];
+        return Rows(left, right)[^1];
     }
 
     private static int[] Rows(string left, string right)

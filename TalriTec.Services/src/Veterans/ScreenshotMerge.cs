@@ -3,7 +3,7 @@ using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Veterans;
 
-/// <summary>One fact per field per view (fact 7), keeping the best-scoring reading among the usable ones. Not voting: stars read 2/3/2 merge to 2.</summary>
+/// <summary>One fact per field per view, keeping the best-scoring reading among the usable ones. Not voting: stars read 2/3/2 merge to 2.</summary>
 public static class ScreenshotMerge
 {
     public static ScreenshotMatch Of(IReadOnlyList<ScreenshotMatch> matches)
@@ -61,7 +61,7 @@ public static class ScreenshotMerge
         // Unresolved reads are kept once per normalized text, unless empty or within an error rate
         // of 0.25 of a resolved skill's name, which counts as the same skill misread.
         var unresolved = all.Where(skill => !skill.Resolved).GroupBy(skill => ScreenshotMatcher.Normalize(skill.ReadText))
-            .Where(group => group.Key.Length > 0 && !known.Any(name => ScreenshotMatcher.ErrorRate(group.Key, name) <= 0.25))
+            .Where(group => group.Key.Length > 0 && !known.Any(name => ScreenshotMatcher.ErrorRate(group.Key, name) <= ScreenshotMatcher.MaxErrorRate))
             .Select(group => group.First());
         var result = new List<MatchedSkill>();
         result.AddRange(distinct);

@@ -256,7 +256,7 @@ public sealed class ScreenshotReview
 		var bySlot = Deck.ToDictionary(card => card.Slot);
 		// Always six slots, 0 to 5; a missing or unresolved slot becomes a zero card with no limit
 		// break.
-		return Enumerable.Range(0, 6).Select(slot =>
+		return Enumerable.Range(0, Veteran.DeckSlots).Select(slot =>
 			bySlot.TryGetValue(slot, out var card) && card.Resolved
 				? new VeteranDeckCard(card.SupportId, card.LimitBreak, card.Borrowed)
 				: new VeteranDeckCard(0, 0, false)).ToList();

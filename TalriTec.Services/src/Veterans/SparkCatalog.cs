@@ -36,6 +36,6 @@ public static class SparkCatalog
 		// match only. For a term "spe", "Speed" ranks 0.
 		if (spark.Name.StartsWith(term, StringComparison.OrdinalIgnoreCase)) return 0;
 		if (spark.Name.Contains(term, StringComparison.OrdinalIgnoreCase)) return 1;
-		return spark.Description.Contains(term, StringComparison.OrdinalIgnoreCase) ? 2 : 3;
+		return spark.Description.Contains(term, StringComparison.OrdinalIgnoreCase) ? 2 : NoMatch;
 	}
 }

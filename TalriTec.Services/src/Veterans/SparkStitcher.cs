@@ -21,9 +21,9 @@ public static class SparkStitcher
         if (rows.Count == 0) return Array.Empty<MatchedSparkGroup>();
 
         var groups = new List<MatchedSparkGroup>();
-        var blue = default(MatchedSpark?);
-        var pink = default(MatchedSpark?);
-        var unique = default(MatchedSpark?);
+        MatchedSpark? blue = null;
+        MatchedSpark? pink = null;
+        MatchedSpark? unique = null;
         var whites = new List<MatchedSpark>();
         var started = false;
         var pendingTrainee = false;
@@ -60,12 +60,12 @@ public static class SparkStitcher
                     // never carried further.
                     trainee = pendingTrainee;
                     pendingTrainee = false;
-                    blue = Closed(row, source, TalriTec.Abstractions.LegacySparks.BlueKeys, "Stat");
+                    blue = Closed(row, source, LegacySparks.BlueKeys, "Stat");
                     continue;
 
                 case "Aptitude":
                     started = true;
-                    pink = Closed(row, source, TalriTec.Abstractions.LegacySparks.PinkKeys, "Aptitude");
+                    pink = Closed(row, source, LegacySparks.PinkKeys, "Aptitude");
                     continue;
 
                 case "Unique":
@@ -203,7 +203,7 @@ public static class SparkStitcher
         }
 
         // A best error rate above 0.25 counts as no match and keeps the read text as the name.
-        if (best is null || bestError > 0.25)
+        if (best is null || bestError > ScreenshotMatcher.MaxErrorRate)
         {
             return new MatchedSpark(kind?.ToString() ?? "White", 0, "", row.Text,
                 row.Stars, MatchQuality.Missing, row.Text, source);
@@ -223,10 +223,10 @@ public static class SparkStitcher
             .Select(group => group.OrderByDescending(white => white.Quality).First());
         // Unmatched whites are merged by normalized read text; those that normalize to empty are
         // dropped.
-        var selfHints = whites.Where(white => white.GroupId == 0)
+        var unresolved = whites.Where(white => white.GroupId == 0)
             .GroupBy(white => ScreenshotMatcher.Normalize(white.ReadText))
             .Where(group => group.Key.Length > 0)
             .Select(group => group.First());
-        return byGroup.Concat(selfHints).ToList();
+        return byGroup.Concat(unresolved).ToList();
     }
 }

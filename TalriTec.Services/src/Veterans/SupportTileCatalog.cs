@@ -1,4 +1,3 @@
-using System.Text.Json;
 using TalriTec.Data.Support;
 
 namespace TalriTec.Services.Veterans;

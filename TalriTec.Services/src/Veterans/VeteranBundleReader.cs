@@ -39,17 +39,17 @@ public sealed class VeteranBundleReader : IDisposable
         var archive = new ZipArchive(content, ZipArchiveMode.Read);
         try
         {
-            var entry = archive.GetEntry("bundle.json")
+            var entry = archive.GetEntry(VeteranBundle.FileName)
                         ?? throw new VeteranBundleVersionException(
                             "This zip holds no bundle manifest, so it did not come from the capture app.");
             // The manifest goes through the same size cap as any entry, so an oversized manifest
             // comes back null and is refused here.
             var bundle = Read<VeteranBundle>(entry)
                          ?? throw new VeteranBundleVersionException("The bundle manifest could not be read.");
-            if (bundle.Version != 2)
+            if (bundle.Version != VeteranBundle.CurrentVersion)
             {
                 throw new VeteranBundleVersionException(
-                    $"This bundle is version {bundle.Version} and this site reads version {2}. " +
+                    $"This bundle is version {bundle.Version} and this site reads version {VeteranBundle.CurrentVersion}. " +
                     "Update whichever of the two is older.");
             }
 
@@ -57,11 +57,11 @@ public sealed class VeteranBundleReader : IDisposable
             // would then be matched against a document built under a rule it does not know about, with every
             // screenshot reading as a miss. Refuse it the same way a version mismatch is refused, rather than
             // answering wrongly and quietly.
-            if (bundle.ContractVersion > 2)
+            if (bundle.ContractVersion > ScreenshotContract.Version)
             {
                 throw new VeteranBundleVersionException(
                     $"This bundle was read by a screenshot reader of version {bundle.ContractVersion} " +
-                    $"and this site expects {2}. Update the site.");
+                    $"and this site expects {ScreenshotContract.Version}. Update the site.");
             }
 
             return new VeteranBundleReader(archive, bundle);
@@ -100,7 +100,7 @@ public sealed class VeteranBundleReader : IDisposable
     private CareerManifest? Manifest(BundleCareer career)
     {
         if (career.Shots is null ||
-            archive.GetEntry(career.Shots + "/readings.json") is not { } entry)
+            archive.GetEntry(career.Shots + "/" + CareerManifest.FileName) is not { } entry)
         {
             return null;
         }

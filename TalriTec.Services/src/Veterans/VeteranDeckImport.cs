@@ -19,8 +19,8 @@ public static class VeteranDeckImport
     {
         // The loop always runs six times whatever the input holds: a null list, a short list or
         // extra entries past the sixth all still give exactly six cards.
-        var cards = new List<VeteranDeckCard>(6);
-        for (var slot = 0; slot < 6; slot++)
+        var cards = new List<VeteranDeckCard>(Veteran.DeckSlots);
+        for (var slot = 0; slot < Veteran.DeckSlots; slot++)
         {
             var entry = slots is not null && slot < slots.Count ? slots[slot] : null;
             // A SupportId of zero or less counts as no pick, so the first option with a positive
@@ -46,14 +46,14 @@ public static class VeteranDeckImport
         // Only resolved cards are kept. ToDictionary throws if two resolved cards share a Slot,
         // and any slot outside 0 to 5 is never looked up, so it is dropped.
         var bySlot = deck.Where(card => card.Resolved).ToDictionary(card => card.Slot, card => card);
-        var entries = new List<DeckSlotEntry>(6);
-        for (var slot = 0; slot < 6; slot++)
+        var entries = new List<DeckSlotEntry>(Veteran.DeckSlots);
+        for (var slot = 0; slot < Veteran.DeckSlots; slot++)
         {
             // A missing slot yields an entry with no options and Borrowed false.
             var card = bySlot.GetValueOrDefault(slot);
             entries.Add(new DeckSlotEntry(
                     card is null ? [] : [new DeckCardEntry(card.SupportId, card.LimitBreak)],
-                    card?.Borrowed ?? false, default, null));
+                    card?.Borrowed ?? false, DeckSlotFlex.None, null));
         }
 
         return entries;
@@ -62,15 +62,15 @@ public static class VeteranDeckImport
     /// <summary>Six slots back out, one pick each: empty where the veteran's deck had no card.</summary>
     public static IReadOnlyList<DeckSlotEntry> ToEntries(IReadOnlyList<VeteranDeckCard> deck)
     {
-        var entries = new List<DeckSlotEntry>(6);
-        for (var slot = 0; slot < 6; slot++)
+        var entries = new List<DeckSlotEntry>(Veteran.DeckSlots);
+        for (var slot = 0; slot < Veteran.DeckSlots; slot++)
         {
             // Unlike FromSlots, a card that is present but not IsSet still keeps its Borrowed
             // flag, so an empty borrowed slot stays marked as borrowed.
             var card = deck is not null && slot < deck.Count ? deck[slot] : null;
             entries.Add(new DeckSlotEntry(
                 card is not null && card.IsSet ? [new DeckCardEntry(card.SupportId, card.LimitBreak)] : [],
-                card?.Borrowed ?? false, default, null));
+                card?.Borrowed ?? false, DeckSlotFlex.None, null));
         }
 
         return entries;

@@ -1,4 +1,5 @@
 using TalriTec.Abstractions;
+using TalriTec.Common.Models;
 
 namespace TalriTec.Services.Veterans;
 
@@ -9,7 +10,7 @@ public static class VeteranImport
     /// are set yet, links each to an existing lineage entry or creates one.
     /// </summary>
     public static async Task<Veteran> ApplyAsync(VeteranState state, Veteran uma, ScreenshotResult result,
-        IReadOnlyDictionary<int, TalriTec.Common.Models.UmaSkillSummary>? skills)
+        IReadOnlyDictionary<int, UmaSkillSummary>? skills)
     {
         Veteran applied = ScreenshotApply.To(uma, result, skills);
         // Leave the veteran as applied when the screenshot read no parents, or when any parent
@@ -21,7 +22,7 @@ public static class VeteranImport
 
         List<string> ids = [];
         // Only two parent slots exist, so any extra parents read are ignored.
-        foreach (ParentImport parent in result.Parents.Take(2))
+        foreach (ParentImport parent in result.Parents.Take(Veteran.ParentSlots))
         {
             Veteran? found = state.FindLineage(parent.CardId, parent.Sparks);
             // A parent that can't be matched or created becomes an empty slot.
@@ -30,7 +31,7 @@ public static class VeteranImport
 
         // Pad to exactly two slots so ParentIds always has two entries, even when fewer parents
         // were read.
-        while (ids.Count < 2)
+        while (ids.Count < Veteran.ParentSlots)
         {
             ids.Add("");
         }

@@ -248,12 +248,12 @@ public sealed class VeteranState : IAsyncDisposable
     }
 
     private static List<VeteranDeckCard> EmptyDeck() =>
-        Enumerable.Range(0, 6).Select(_ => new VeteranDeckCard(SupportId: 0, LimitBreak: 0, Borrowed: false)).ToList();
+        Enumerable.Range(0, Veteran.DeckSlots).Select(_ => new VeteranDeckCard(SupportId: 0, LimitBreak: 0, Borrowed: false)).ToList();
 
     /// <summary>
     ///     Two unset parent slots; "" is the unset sentinel.
     /// </summary>
-    private static List<string> EmptyParents() => Enumerable.Range(0, 2).Select(_ => "").ToList();
+    private static List<string> EmptyParents() => Enumerable.Range(0, Veteran.ParentSlots).Select(_ => "").ToList();
 
     /// <summary>
     ///     A fresh id unused across the whole collection. Collisions are astronomically unlikely;

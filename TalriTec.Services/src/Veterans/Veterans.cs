@@ -1,5 +1,3 @@
-using System.Text.Json;
-using TalriTec.Common;
 using TalriTec.Abstractions;
 
 namespace TalriTec.Services.Veterans;

@@ -1,5 +1,4 @@
 using TalriTec.Abstractions;
-using TalriTec.Data;
 
 namespace TalriTec.Services.Veterans;
 
