@@ -1,8 +1,6 @@
+using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
-using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
-using TalriTec.Common;
 using TalriTec.Common.Models;
 
 namespace TalriTec.GameData;
@@ -93,7 +91,7 @@ public class GameDataDbContext(DbContextOptions<GameDataDbContext> options)
     /// mutating a nested list would never mark its entity dirty and the change would never be
     /// saved. Comparing the serialized form detects the change instead.
     /// </summary>
-    private static void AsJson<TEntity, TProperty>(EntityTypeBuilder<TEntity> entity, System.Linq.Expressions.Expression<Func<TEntity, TProperty?>> property) where TEntity : class
+    private static void AsJson<TEntity, TProperty>(EntityTypeBuilder<TEntity> entity, Expression<Func<TEntity, TProperty?>> property) where TEntity : class
     {
         // The converter and comparer must be set together. A converter alone would store jsonb
         // correctly but still track mutations by reference.

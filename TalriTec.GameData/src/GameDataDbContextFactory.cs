@@ -25,14 +25,14 @@ public class GameDataDbContextFactory : IDesignTimeDbContextFactory<GameDataDbCo
         string connectionString = Environment.GetEnvironmentVariable("TALRITEC_GAMEDATA_CONNECTION")
             ?? configuration.GetConnectionString(LiveConnectionStringKey)
             ?? throw new InvalidOperationException(
-                $"No connection string. Expected a TALRITEC_GAMEDATA_CONNECTION environment " +
-                $"variable - which is how you migrate anything but the shared database - or " +
+                "No connection string. Expected a TALRITEC_GAMEDATA_CONNECTION environment " +
+                "variable - which is how you migrate anything but the shared database - or " +
                 $"ConnectionStrings:{LiveConnectionStringKey} in an {LocalSettingsFile} at the repo root " +
                 $"or in a project directory. Looked from: {Directory.GetCurrentDirectory()}");
 
         // Goes through the same options helper as runtime code, so design-time migrations read and
         // write the same history table in the "game" schema.
-        DbContextOptionsBuilder<GameDataDbContext> options = GameDataDbContextOptions.UseGameData<GameDataDbContext>(new DbContextOptionsBuilder<GameDataDbContext>(), connectionString);
+        DbContextOptionsBuilder<GameDataDbContext> options = new DbContextOptionsBuilder<GameDataDbContext>().UseGameData(connectionString);
         return new GameDataDbContext(options.Options);
     }
 
