@@ -17,7 +17,7 @@ namespace TalriTec.Data;
 /// <summary>
 /// Registers the data-access layer. By default the game data is read from the database through
 /// <see cref="GameDataDbContext"/>, with the event repositories filtered by
-/// <see cref="TalriTec.GameData.EventSource"/>. <c>GameData.Source=Json</c> reads the JSON files in
+/// <see cref="EventSource"/>. <c>GameData.Source=Json</c> reads the JSON files in
 /// <see cref="DataPaths.DataDirectory"/> instead.
 /// </summary>
 public static class UmaDataServiceCollectionExtensions
@@ -119,7 +119,7 @@ public static class UmaDataServiceCollectionExtensions
 
         // Fail fast on a misconfigured connection string or an empty store.
         using (var inspection = new GameDataDbContext(
-            GameDataDbContextOptions.UseGameData<GameDataDbContext>(new DbContextOptionsBuilder<GameDataDbContext>(), connectionString).Options))
+            new DbContextOptionsBuilder<GameDataDbContext>().UseGameData(connectionString).Options))
         {
             // This opens a real connection during registration, so an unreachable server or an
             // empty Characters table fails AddUmaData itself. Only characters are checked; other
@@ -130,7 +130,7 @@ public static class UmaDataServiceCollectionExtensions
 
         // Every repository shares this one singleton factory.
         services.AddDbContextFactory<GameDataDbContext>(
-            options => GameDataDbContextOptions.UseGameData(options, connectionString),
+            options => options.UseGameData(connectionString),
             ServiceLifetime.Singleton);
 
         // The key selector picks the lookup key; two rows with the same key would collide in any

@@ -6,7 +6,7 @@ using TalriTec.GameData;
 
 namespace TalriTec.Data.Repositories;
 
-public sealed partial class DbCollectionRepository<TKey, TEntity>(
+public sealed class DbCollectionRepository<TKey, TEntity>(
     IDbContextFactory<GameDataDbContext> contextFactory,
     Func<TEntity, TKey> keySelector,
     EventSource? eventSource,

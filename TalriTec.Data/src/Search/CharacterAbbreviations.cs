@@ -10,7 +10,7 @@ namespace TalriTec.Data.Search;
 /// </summary>
 public static class CharacterAbbreviations
 {
-    private static readonly Dictionary<string, string[]> HardCoded = new(StringComparer.OrdinalIgnoreCase)
+    private static readonly Dictionary<string, string[]> CharacterAliases = new(StringComparer.OrdinalIgnoreCase)
     {
         ["Kitasan Black"] = ["ktb"],
         ["Matikanefukukitaru"] = ["mfk"],
@@ -53,7 +53,7 @@ public static class CharacterAbbreviations
             aliases.Add(initials);
         }
 
-        if (HardCoded.TryGetValue(characterName, out var extra))
+        if (CharacterAliases.TryGetValue(characterName, out var extra))
         {
             foreach (var alias in extra)
             {

@@ -25,7 +25,7 @@ public static class CharacterSearchEngine
         {
             // Copies into a new set so the "vanilla" alias is not added to a set the abbreviation
             // tables may share.
-            aliases = new HashSet<string>(aliases, StringComparer.Ordinal) { "vanilla" };
+            aliases = new HashSet<string>(aliases, StringComparer.Ordinal) { CharacterVariantTags.Vanilla };
         }
 
         // Name, title and variant tags are all ranked as name-like fields, while aliases are

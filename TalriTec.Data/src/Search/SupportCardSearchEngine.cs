@@ -7,7 +7,7 @@ namespace TalriTec.Data.Search;
 /// type keywords (`Speed`/`Stamina`/`Power`/`Guts`/`Wit`/`Pal`/`Group` and their short forms), and narrow the card
 /// list with them. What's left is name text, ranked by <see cref="SearchScoring"/>.
 /// </summary>
-public static partial class SupportCardSearchEngine
+public static class SupportCardSearchEngine
 {
     public sealed record Query(
         IReadOnlyList<int> Rarities,
@@ -54,7 +54,7 @@ public static partial class SupportCardSearchEngine
 
         var rarities = new List<int>();
         var types = new List<SupportCardType>();
-        var name = new List<string>();
+        var nameTokens = new List<string>();
         foreach (var word in text.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries))
         {
             var lower = word.ToLowerInvariant();
@@ -66,12 +66,12 @@ public static partial class SupportCardSearchEngine
             {
                 if (!types.Contains(type)) types.Add(type);
             }
-            else name.Add(lower);
+            else nameTokens.Add(lower);
         }
 
         // A blank or whitespace-only input returns the shared Empty query, which matches every
         // card.
-        return new(rarities, types, name);
+        return new(rarities, types, nameTokens);
     }
 
     /// Null when the card doesn't match the query's rarity/type filters or its name doesn't match —

@@ -29,7 +29,7 @@ public sealed class InProcessUmaDataClient(
     : IUmaDataClient
 {
     // Built on first use; each summary carries the skill's change status.
-    private readonly System.Lazy<IReadOnlyList<UmaSkillSummary>> skillSummaries = new(
+    private readonly Lazy<IReadOnlyList<UmaSkillSummary>> skillSummaries = new(
         () => skills.GetAll().Select(skill => skill.ToSummary() with
             { ChangeStatus = skillDiffs.GetStatus(skill.Id) }).ToList());
 
@@ -62,12 +62,12 @@ public sealed class InProcessUmaDataClient(
     public Task<IReadOnlyList<UmaCareerEvent>> GetCareerEventsForCardAsync(int cardId)
     {
         var card = characterCards.GetById(cardId);
-        // Events with a non-default Section match on the card's character, so every card of that
-        // character shares them; default-section events match only the exact card ID.
+        // Events outside the Chain section match on the card's character, so every card of that
+        // character shares them; Chain events match only the exact card ID.
         return card is null
-            ? Task.FromResult<IReadOnlyList<UmaCareerEvent>>(System.Array.Empty<UmaCareerEvent>())
+            ? Task.FromResult<IReadOnlyList<UmaCareerEvent>>(Array.Empty<UmaCareerEvent>())
             : Task.FromResult<IReadOnlyList<UmaCareerEvent>>(careerEvents.GetAll()
-                .Where(careerEvent => careerEvent.Section != default(CareerEventSection)
+                .Where(careerEvent => careerEvent.Section != CareerEventSection.Chain
                     ? careerEvent.CharId == card.CharId
                     : careerEvent.CardId == cardId)
                 .ToList());
@@ -82,7 +82,7 @@ public sealed class InProcessUmaDataClient(
         // Events tied to a specific support match on SupportId; events with no SupportId fall back
         // to the support's character, so all supports of that character share them.
         return support is null
-            ? Task.FromResult<IReadOnlyList<UmaCareerEvent>>(System.Array.Empty<UmaCareerEvent>())
+            ? Task.FromResult<IReadOnlyList<UmaCareerEvent>>(Array.Empty<UmaCareerEvent>())
             : Task.FromResult<IReadOnlyList<UmaCareerEvent>>(supportEvents.GetAll()
                 .Where(careerEvent => careerEvent.SupportId.HasValue
                     ? careerEvent.SupportId == supportId
@@ -103,11 +103,11 @@ public sealed class InProcessUmaDataClient(
     public Task<UmaDatasetCounts> GetCountsAsync()
     {
         var cards = characterCards.GetAll();
-        var support = supportCards.GetAll();
-        return Task.FromResult(new UmaDatasetCounts(cards.Count, support.Count, skills.GetAll().Count)
+        var allSupports = supportCards.GetAll();
+        return Task.FromResult(new UmaDatasetCounts(cards.Count, allSupports.Count, skills.GetAll().Count)
         {
             GlobalCharacterCards = cards.Count(card => card.IsGlobal),
-            GlobalSupportCards = support.Count(card => card.IsGlobal)
+            GlobalSupportCards = allSupports.Count(card => card.IsGlobal)
         });
     }
 }

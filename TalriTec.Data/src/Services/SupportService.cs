@@ -15,7 +15,7 @@ public sealed class SupportService(
     IReadRepository<int, UmaSkill> skills) : ISupportService
 {
     // Built on first use.
-    private readonly System.Lazy<IReadOnlyList<UmaSupportCardSummary>> summaries =
+    private readonly Lazy<IReadOnlyList<UmaSupportCardSummary>> summaries =
         new(() => supports.GetAll().Select(support => support.ToSummary()).ToList());
 
     public IReadOnlyList<UmaSupportCardSummary> GetSummaries() => summaries.Value;
