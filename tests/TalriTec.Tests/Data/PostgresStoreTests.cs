@@ -50,7 +50,7 @@ public class PostgresStoreTests
     }
 
     private static GameDataDbContext NewContext(string connection) =>
-        new(GameDataDbContextOptions.UseGameData(new DbContextOptionsBuilder<GameDataDbContext>(), connection).Options);
+        new(new DbContextOptionsBuilder<GameDataDbContext>().UseGameData(connection).Options);
 
     /// <summary>The client's answers as JSON, events split by source; neither store promises an order
     /// (jsonb reorders a dictionary's keys), so arrays and objects are sorted.</summary>
